@@ -1,0 +1,84 @@
+using UnityEngine;
+using eltero;
+
+public class BrightnessManager : MonoSingleton<BrightnessManager>
+{
+    public delegate void OnChangeFromOutsideDelegate(float value);
+
+    private const float threshold = 0.5f;
+    private const float notificationDuration = 5;
+
+    private bool restoreOnExit = false;
+    private float originalValue = 0;
+
+    private float lastValue = 0;
+
+    public OnChangeFromOutsideDelegate onChangeFromOutside;
+
+    void Start()
+    {
+        BrightnessController.Initialize();
+
+        float value = BrightnessController.GetBrightness();
+        if (value < threshold)
+        {
+            BrightnessController.SetBrightness(threshold);
+
+            this.restoreOnExit = true;
+            this.originalValue = value;
+
+            this.lastValue = threshold;
+        }
+        else
+        {
+            this.lastValue = value;
+        }
+
+        this.onChangeFromOutside += ChangedFromOutside;
+    }
+
+    void ChangedFromOutside(float value)
+    {
+        Notifications.Show("Screen brightness settings have changed\nPlease recalibrate your Tordatia", notificationDuration);
+    }
+
+    void Update()
+    {
+        float value = BrightnessController.GetBrightness();
+        if (value != lastValue)
+        {
+            this.lastValue = value;
+            this.restoreOnExit = false;
+
+            if (this.onChangeFromOutside != null)
+            {
+                this.onChangeFromOutside(value);
+            }
+        }
+    }
+
+    void OnApplicationPause(bool paused)
+    {
+        if (this.restoreOnExit)
+        {
+            if (paused)
+            {
+                BrightnessController.SetBrightness(this.originalValue);
+                this.lastValue = this.originalValue;
+            }
+            else if (BrightnessController.GetBrightness() == this.originalValue)
+            {
+                BrightnessController.SetBrightness(threshold);
+                this.lastValue = threshold;
+            }
+        }
+    }
+
+    void OnApplicationQuit()
+    {
+        if (this.restoreOnExit)
+        {
+            BrightnessController.SetBrightness(this.originalValue);
+        }
+    }
+}

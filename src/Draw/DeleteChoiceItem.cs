@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace Draw{
+	public class DeleteChoiceItem : MonoBehaviour {
+		void OnClick()
+		{
+		}
+	}
+}

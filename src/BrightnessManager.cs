@@ -1,5 +1,5 @@
 using UnityEngine;
-using eltero;
+using Jalvavel;
 
 public class BrightnessManager : MonoSingleton<BrightnessManager>
 {

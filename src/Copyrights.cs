@@ -1,4 +1,4 @@
-using Jalvavel.Config;
+using static Jalvavel.Config;
 using UnityEngine;
 
 public class Copyrights : MonoBehaviour

@@ -1,5 +1,5 @@
 using UnityEngine;
-using badjuju;
+using Jalvavel;
 using Home;
 
 public class HomeController : MonoBehaviour

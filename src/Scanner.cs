@@ -1,4 +1,4 @@
-using eltero;
+using Jalvavel;
 
 public class Scanner : MonoSingleton<Scanner>
 {

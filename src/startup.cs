@@ -10,8 +10,8 @@ public class startup : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        eltero.MonoSingleton<Home.Alerts>.InitSingleton();
-        eltero.MonoSingleton<BrightnessManager>.InitSingleton();
+        Jalvavel.MonoSingleton<Home.Alerts>.InitSingleton();
+        Jalvavel.MonoSingleton<BrightnessManager>.InitSingleton();
         StartCoroutine(BootSequence());
     }
 
@@ -52,7 +52,7 @@ public class startup : MonoBehaviour
                 Application.Quit();
             }
         }
-        eltero.MonoSingleton<Scanner>.InitSingleton();
+        Jalvavel.MonoSingleton<Scanner>.InitSingleton();
         Handheld.PlayFullScreenMovie("Belrafen Video App.mp4", Color.black, FullScreenMovieControlMode.CancelOnInput);
         yield return null;
         SceneManager.LoadScene("Home");

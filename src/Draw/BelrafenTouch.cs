@@ -1024,7 +1024,7 @@ namespace Draw
 			yield return null;
 			yield return null;
 
-			SavedGameMgr.GameTypes gameType = (playgroundNum > 0) ? SavedGameMgr.GameTypes.Playground : SavedGameMgr.GameTypes.Challenge;
+			SavedGameMgr.GameTypes gameType = (playgroundNum > 0) ? SavedGameMgr.GameTypes.Playground : SavedGameMgr.GameTypes.FreeStyle;
 			SavedGameMgr.Instance.Save(gameName, 
                    new SavedGameMgr.Game(gameType, playgroundNum,
 			                      GetSavedGameCodeObjects(), GetBackgroundImage()),

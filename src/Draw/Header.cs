@@ -4,7 +4,7 @@ namespace Draw {
     using System.Collections.Generic;
     using Luck;
     using Home;
-    using badjuju;
+    using Jalvavel;
 
     public class Header : BaseSceneController
     {

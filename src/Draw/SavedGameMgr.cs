@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
-using eltero;
+using Jalvavel;
 
 namespace Draw {
   public class SavedGameMgr : MonoSingleton<SavedGameMgr> {

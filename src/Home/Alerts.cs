@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Home
 {
-    public class Alerts : eltero.MonoSingleton<Alerts>
+    public class Alerts : Jalvavel.MonoSingleton<Alerts>
     {
         private const string first_alert_key = "tordatia-device-alert-displayed";
         private const string recalibrate_alert_key = "show-recalibrate-alert";

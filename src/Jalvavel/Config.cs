@@ -86,17 +86,17 @@ namespace Jalvavel
 
 			public float Float(string attributeKey, float def = 0.0f)
 			{
-				float.TryParse(Str(attributeKey), out def); return def;
+				return float.TryParse(Str(attributeKey), out float value) ? value : def;
 			}
 
 			public int Int(string attributeKey, int def = 0)
 			{
-				int.TryParse(Str(attributeKey), out def); return def;
+				return int.TryParse(Str(attributeKey), out int value) ? value : def;
 			}
 
 			public bool Bool(string attributeKey, bool def = false)
 			{
-				bool.TryParse(Str(attributeKey), out def); return def;
+				return bool.TryParse(Str(attributeKey), out bool value) ? value : def;
 			}
 
 			public Node()

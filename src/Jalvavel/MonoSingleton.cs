@@ -3,13 +3,13 @@ using UnityEngine;
 namespace Jalvavel
 {
 	/// <summary>
-	/// A MonoSingleton is created on demand when the Inst static instance member is accessed.
+	/// A MonoSingleton is created on demand when the Instance static member is accessed.
 	/// If no instance has been created yet, a new game object holding the component is created.
 	/// </summary>
 	public class MonoSingleton<T> : MonoBehaviour where T : Component
 	{
 		private static T inst;
-		public static T Inst
+		public static T Instance
 		{
 			get
 			{
@@ -21,6 +21,14 @@ namespace Jalvavel
 				}
 				return inst;
 			}
+		}
+
+		/// <summary>
+		/// Creates the instance now and keeps it across scene loads.
+		/// </summary>
+		public static void InitSingleton()
+		{
+			DontDestroyOnLoad(Instance.gameObject);
 		}
 
 		public static bool HasInstance

@@ -453,7 +453,7 @@ namespace Luck
 			var tex = new Texture2D(256, 256, TextureFormat.ARGB32, false);
 			if (player.photoFile.Length > 0)
 			{
-				eltero.MonoSingleton<PhotoAlbum>.Instance.Load(player.photoFile, (imageData) =>
+				Jalvavel.MonoSingleton<PhotoAlbum>.Instance.Load(player.photoFile, (imageData) =>
 				{
 					tex.LoadImage(imageData);
 					this.playersList[i].Picture = tex;

@@ -1,10 +1,10 @@
 using UnityEngine;
 
-public class DataStorageHandler 
+public class GeneralSettings 
 {
 	#region PublicMethods
 	
-	public static bool IsKeepGameScreenAwake
+	public static bool KeepGameScreenAwake
 	{
 		get
 		{
@@ -17,7 +17,7 @@ public class DataStorageHandler
 		}
 	}
 	
-	public static bool IsBackgroundSoundEnabled
+	public static bool BackgroundSoundEnabled
 	{
 		get
 		{
@@ -30,7 +30,7 @@ public class DataStorageHandler
 		}
 	}
 	
-	public static bool IsButtonSoundEnabled
+	public static bool ButtonSoundEnabled
 	{
 		get
 		{
@@ -40,6 +40,19 @@ public class DataStorageHandler
 		set
 		{
 			PlayerPrefs.SetInt("IsButtonSoundEnabled" , value ? 1 : 0);
+		}
+	}
+	
+	public static bool ButtonMusicEnabled
+	{
+		get
+		{
+			return PlayerPrefs.GetInt("IsButtonMusicEnabled" ,0) == 1 ? true : false;
+		}
+		
+		set
+		{
+			PlayerPrefs.SetInt("IsButtonMusicEnabled" , value ? 1 : 0);
 		}
 	}
 	

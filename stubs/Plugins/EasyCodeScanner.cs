@@ -1,8 +1,7 @@
 // Stands in for the EasyCodeScanner plug-in, the device's camera code scanner. The camera's picture is the PNG
-// file that the setting TORDATIA_SCAN_IMAGE names: launchScanner decodes the code in it with ZXing.Net and sends
-// its text with OnScannerMessage. With no picture, or no code in it, the scanner closes: OnScannerEvent("EVENT_CLOSED").
+// file that the setting TORDATIA_SCAN_IMAGE names: on the frame after launchScanner, the code in it is decoded with
+// ZXing.Net and its text sent with OnScannerMessage. With no picture, or no code in it, the scanner closes: OnScannerEvent("EVENT_CLOSED").
 using System;
-using System.Collections.Generic;
 using System.IO;
 using StbImageSharp;
 using UnityEngine;
@@ -18,48 +17,51 @@ public static class EasyCodeScanner
 	// what the scanner did, such as "EVENT_CLOSED"
 	public static event Action<string> OnScannerEvent;
 
-	// The kinds of code that the plug-in's `symbols` number names (ZBar's symbol types); -1 or another number: all.
-	static readonly Dictionary<int, BarcodeFormat> symbolFormats = new Dictionary<int, BarcodeFormat>
-	{
-		{ 8, BarcodeFormat.EAN_8 },
-		{ 9, BarcodeFormat.UPC_E },
-		{ 12, BarcodeFormat.UPC_A },
-		{ 13, BarcodeFormat.EAN_13 },
-		{ 25, BarcodeFormat.ITF },
-		{ 34, BarcodeFormat.RSS_14 },
-		{ 35, BarcodeFormat.RSS_EXPANDED },
-		{ 39, BarcodeFormat.CODE_39 },
-		{ 57, BarcodeFormat.PDF_417 },
-		{ 64, BarcodeFormat.QR_CODE },
-		{ 93, BarcodeFormat.CODE_93 },
-		{ 128, BarcodeFormat.CODE_128 },
-	};
-
 	// The plug-in readies the device's camera here; this camera is a file and needs no readying.
 	public static void Initialize()
 	{
 	}
 
-	// Scans one code of the kind `symbols` names. showUI, message and forceLandscape dress the camera's window,
-	// which there is none of here.
+	// Scans one code. As on the device, the camera's window opens now and answers later (on the next frame), so a
+	// scan can be waiting; showUI, message, symbols and forceLandscape dress the window, which shows nothing here.
 	public static void launchScanner(bool showUI, string message, int symbols, bool forceLandscape)
 	{
-		string text = Decode(Environment.GetEnvironmentVariable(ImageSetting), symbols);
-		if (text != null)
+		if (window == null)
 		{
-			if (OnScannerMessage != null)
-			{
-				OnScannerMessage(text);
-			}
+			window = new GameObject("EasyCodeScanner", typeof(ScannerWindow));
 		}
-		else if (OnScannerEvent != null)
+	}
+
+	static GameObject window;
+
+	// The camera's window: it reads the picture once, answers and closes.
+	class ScannerWindow : MonoBehaviour
+	{
+		void Awake()
 		{
-			OnScannerEvent("EVENT_CLOSED");
+			DontDestroyOnLoad(gameObject);
+		}
+
+		void Update()
+		{
+			Destroy(gameObject);
+			string text = Decode(Environment.GetEnvironmentVariable(ImageSetting));
+			if (text != null)
+			{
+				if (OnScannerMessage != null)
+				{
+					OnScannerMessage(text);
+				}
+			}
+			else if (OnScannerEvent != null)
+			{
+				OnScannerEvent("EVENT_CLOSED");
+			}
 		}
 	}
 
 	// The text of the code in the picture, or null.
-	static string Decode(string path, int symbols)
+	static string Decode(string path)
 	{
 		if (string.IsNullOrEmpty(path) || !File.Exists(path))
 		{
@@ -79,11 +81,6 @@ public static class EasyCodeScanner
 
 		BarcodeReaderGeneric reader = new BarcodeReaderGeneric();
 		reader.Options.TryHarder = true;
-		BarcodeFormat format;
-		if (symbolFormats.TryGetValue(symbols, out format))
-		{
-			reader.Options.PossibleFormats = new List<BarcodeFormat> { format };
-		}
 
 		LuminanceSource source = new RGBLuminanceSource(image.Data, image.Width, image.Height, RGBLuminanceSource.BitmapFormat.RGBA32);
 		Result result = reader.Decode(source);

@@ -92,6 +92,8 @@ namespace UnityEngine
 
 		public static void Frame(float deltaTime = 1f / 60f)
 		{
+			// What the host did between frames (a click) belongs to the frame before: its Destroy calls are done.
+			DestroyQueued();
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Time.frameCount++;
@@ -131,13 +133,7 @@ namespace UnityEngine
 
 		static void EndOfFrame()
 		{
-			while (destroyQueue.Count > 0)
-			{
-				Object obj = destroyQueue[0];
-				destroyQueue.RemoveAt(0);
-				if (!obj.destroyed)
-					DestroyNow(obj);
-			}
+			DestroyQueued();
 			if (pendingScene != null)
 			{
 				string scene = pendingScene;
@@ -148,6 +144,17 @@ namespace UnityEngine
 				Debug.Log("Loaded scene " + scene);
 				if (SceneLoaded != null)
 					SceneLoaded(scene);
+			}
+		}
+
+		static void DestroyQueued()
+		{
+			while (destroyQueue.Count > 0)
+			{
+				Object obj = destroyQueue[0];
+				destroyQueue.RemoveAt(0);
+				if (!obj.destroyed)
+					DestroyNow(obj);
 			}
 		}
 
@@ -235,7 +242,12 @@ namespace UnityEngine
 			GameObject go = obj as GameObject;
 			if (go == null)
 			{
-				Component comp = (Component)obj;
+				Component comp = obj as Component;
+				if (comp == null)
+				{
+					obj.destroyed = true;
+					return;
+				}
 				if (comp.gameObject.Live)
 					Disable(comp as MonoBehaviour);
 				else

@@ -785,6 +785,7 @@ namespace Draw
 				foreach (RaycastHit hit in hits) {
 					if (hit.transform.gameObject.layer == LayerMask.NameToLayer("Header")) {
 						DestroyCode(draggingGameObj, isChallengeMode);
+						code_touched = false;
 						return;
 					}
 				}

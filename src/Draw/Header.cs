@@ -116,8 +116,12 @@ namespace Draw {
 
             string btnName = clickedObject.name;
             if (btnName.IndexOf ("challenge_") >= 0) {
+                    BelrafenTouch.playgroundNum = 0;
+                    BelrafenTouch.challengeNum = System.Convert.ToInt32(btnName.Split('_')[1]);
                     btnName = "ChallengeGame";
             } else if (btnName.IndexOf ("playgrounds_") >= 0) {
+                    BelrafenTouch.challengeNum = 0;
+                    BelrafenTouch.playgroundNum = System.Convert.ToInt32(btnName.Split('_')[1]);
                     btnName = "PlaygroundGame";
             }
             switch (btnName)

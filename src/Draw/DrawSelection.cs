@@ -315,9 +315,10 @@ namespace Draw {
 
         void DeleteAllSegments() {
             DrawSelection.SegmentList.Clear();
-            GameObject[] segments = GameObject.FindGameObjectsWithTag("segment");
-            foreach (GameObject segment in segments) {
-                Destroy(segment.gameObject);
+            // undone segments are hidden, and FindGameObjectsWithTag misses inactive objects
+            foreach (Transform segment in GameObject.Find("SegmentPanel").transform) {
+                if (segment.tag == "segment")
+                    Destroy(segment.gameObject);
             }
         }
     }

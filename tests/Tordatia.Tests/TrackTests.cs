@@ -128,12 +128,13 @@ namespace Tordatia.Tests
 			Assert.Equal(new[] { 180f, 380f, 580f }, DrawSelection.SegmentList.Select(s => s.transform.localPosition.x));
 			Assert.Equal(new Color(0, 0, 255, 255), DrawSelection.SegmentList[0].GetComponent<UITexture>().color);
 
-			// undo hides the last, redo shows it, clear removes them and puts the start back
+			// undo hides the last, redo shows it, clear removes them, hidden ones too, and puts the start back
 			Click(edit[0]);
 			Assert.False(DrawSelection.SegmentList[2].activeSelf);
 			Assert.True(DrawSelection.SegmentList[1].activeSelf);
 			Click(edit[1]);
 			Assert.True(DrawSelection.SegmentList[2].activeSelf);
+			Click(edit[0]);
 			Click(edit[2]);
 			Host.Frame();
 			Assert.Equal(1, panel.transform.childCount);

@@ -59,10 +59,6 @@ namespace UnityEngine
 			Array.Copy(colors, pixels, pixels.Length);
 		}
 
-		public void Apply()
-		{
-		}
-
 		// Rows are bottom-up, as in the engine.
 		public bool LoadImage(byte[] data)
 		{
@@ -171,10 +167,8 @@ namespace UnityEngine
 	{
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
-		public Shader shader { get; set; }
 		public Color color { get; set; }
 
 		public void SetTexture(string name, Texture value)

@@ -69,12 +69,6 @@ namespace UnityEngine
 			Host.destroyQueue.Add(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!IsNull(obj))
-				Host.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -198,7 +192,7 @@ namespace UnityEngine
 				Host.Deactivate(before);
 		}
 
-		public Component AddComponent(Type type)
+		internal Component AddComponent(Type type)
 		{
 			Component comp = Cloner.Create(type);
 			comp.gameObjectRef = this;
@@ -213,7 +207,7 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component GetComponent(Type type)
+		internal Component GetComponent(Type type)
 		{
 			return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 		}
@@ -252,11 +246,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
 		public static GameObject Find(string name)
 		{
 			return Host.LiveObjects().FirstOrDefault(g => g.name == name);
@@ -292,11 +281,6 @@ namespace UnityEngine
 			set { gameObjectRef.tag = value; }
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return gameObjectRef.GetComponent(type);
-		}
-
 		public T GetComponent<T>()
 		{
 			return gameObjectRef.GetComponent<T>();
@@ -315,11 +299,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return gameObjectRef.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName, object value = null)
-		{
-			gameObjectRef.SendMessage(methodName, value);
 		}
 	}
 

@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static int frameCount { get; internal set; }
+		internal static int frameCount { get; set; }
 	}
 
 	public static class Screen
@@ -32,14 +32,12 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
 	{
 		internal static bool mouseDown;
-		static bool mouseWasDown;
 		static bool mouseDownNow;
 
 		public static Vector3 mousePosition { get; internal set; }
@@ -57,25 +55,14 @@ namespace UnityEngine
 			return button == 0 && mouseDownNow;
 		}
 
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && mouseDownNow && !mouseWasDown;
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && !mouseDownNow && mouseWasDown;
-		}
-
 		internal static void BeginFrame()
 		{
-			mouseWasDown = mouseDownNow;
 			mouseDownNow = mouseDown;
 		}
 
 		internal static void Reset()
 		{
-			mouseDown = mouseWasDown = mouseDownNow = false;
+			mouseDown = mouseDownNow = false;
 			mousePosition = Vector3.zero;
 			touches = new Touch[0];
 		}

@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space
-	{
-		World,
-		Self
-	}
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform parentRef;
@@ -56,7 +50,7 @@ namespace UnityEngine
 			return b == 0 ? a : a / b;
 		}
 
-		public Transform root
+		internal Transform root
 		{
 			get
 			{
@@ -101,7 +95,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 lossyScale
+		internal Vector3 lossyScale
 		{
 			get { return parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale); }
 		}
@@ -134,30 +128,21 @@ namespace UnityEngine
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-		public Vector3 TransformPoint(Vector3 point)
+		internal Vector3 TransformPoint(Vector3 point)
 		{
 			return position + rotation * Vector3.Scale(lossyScale, point);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 point)
+		internal Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
 			Vector3 scale = lossyScale;
 			return new Vector3(Div(local.x, scale.x), Div(local.y, scale.y), Div(local.z, scale.z));
 		}
 
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+		public void Rotate(Vector3 eulers)
 		{
-			Quaternion turn = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self)
-				localRotation = localRotation * turn;
-			else
-				rotation = turn * rotation;
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
+			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)

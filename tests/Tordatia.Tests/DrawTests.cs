@@ -179,7 +179,7 @@ namespace Tordatia.Tests
 
 		static void Near(Vector2 expected, Vector2 actual)
 		{
-			Assert.True(Vector2.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+			Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 		}
 
 		[Fact]

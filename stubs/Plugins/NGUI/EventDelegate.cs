@@ -51,7 +51,7 @@ public class EventDelegate
 	}
 
 	// Calls the method with the parameters' objects. False when the target is gone or has no such method.
-	public bool Execute()
+	internal bool Execute()
 	{
 		if (mTarget == null)
 		{

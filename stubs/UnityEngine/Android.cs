@@ -9,11 +9,8 @@ namespace UnityEngine
 
 	public class AndroidJavaObject
 	{
-		readonly string className;
-
 		public AndroidJavaObject(string className, params object[] args)
 		{
-			this.className = className;
 		}
 
 		public T Call<T>(string methodName, params object[] args)

@@ -43,19 +43,6 @@ public class GeneralSettings
 		}
 	}
 	
-	public static bool ButtonMusicEnabled
-	{
-		get
-		{
-			return PlayerPrefs.GetInt("IsButtonMusicEnabled" ,0) == 1 ? true : false;
-		}
-		
-		set
-		{
-			PlayerPrefs.SetInt("IsButtonMusicEnabled" , value ? 1 : 0);
-		}
-	}
-	
 	public static string SpecialTitle
 	{
 		get

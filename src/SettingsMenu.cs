@@ -52,7 +52,7 @@ public class SettingsMenu : MonoBehaviour
         }
 
         soundToggle.value = GeneralSettings.ButtonSoundEnabled;
-        musicToggle.value = GeneralSettings.ButtonMusicEnabled;
+        musicToggle.value = GeneralSettings.BackgroundSoundEnabled;
         kaToggle.value = GeneralSettings.KeepGameScreenAwake; 
 
         if (pathTimeoutNone)
@@ -135,12 +135,12 @@ public class SettingsMenu : MonoBehaviour
         if (musicToggle.value == true)
         {
             music.text = "[739325]MUSIC";
-            GeneralSettings.ButtonMusicEnabled = true;
+            GeneralSettings.BackgroundSoundEnabled = true;
         }
         else
         {
             music.text = "[708189]MUSIC";
-            GeneralSettings.ButtonMusicEnabled = false;
+            GeneralSettings.BackgroundSoundEnabled = false;
         }
     }
     public void onKeepAwakeToggle()

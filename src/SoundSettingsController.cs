@@ -38,7 +38,7 @@ public class SoundSettingsController : MonoBehaviour {
             PlayMusic();
         }
 
-        if (GeneralSettings.ButtonMusicEnabled && music_muted)
+        if (GeneralSettings.BackgroundSoundEnabled && music_muted)
         {
             music_muted = false;
             foreach (AudioSource source in musicSources)
@@ -46,7 +46,7 @@ public class SoundSettingsController : MonoBehaviour {
                 source.GetComponent<AudioSource>().mute = false;
             }
         }
-        else if (!GeneralSettings.ButtonMusicEnabled && !music_muted)
+        else if (!GeneralSettings.BackgroundSoundEnabled && !music_muted)
         {
             music_muted = true;
             foreach (AudioSource source in musicSources)
@@ -126,7 +126,7 @@ public class SoundSettingsController : MonoBehaviour {
     {
         musicSources.Add(music);
 
-        if (!GeneralSettings.ButtonMusicEnabled)
+        if (!GeneralSettings.BackgroundSoundEnabled)
         {
             music.mute = true;
         }

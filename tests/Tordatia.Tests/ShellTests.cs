@@ -310,7 +310,7 @@ namespace Tordatia.Tests
 			Assert.Equal("[708189]SOUND FX", ((UILabel)Get(menu, "soundFx")).text);
 			Assert.Equal("[739325]KEEP TABLET AWAKE", ((UILabel)Get(menu, "keepAwake")).text);
 			Assert.Equal("[739325]MUSIC", ((UILabel)Get(menu, "music")).text);
-			Assert.Equal(new[] { false, true, true }, new[] { GeneralSettings.ButtonSoundEnabled, GeneralSettings.KeepGameScreenAwake, GeneralSettings.ButtonMusicEnabled });
+			Assert.Equal(new[] { false, true, true }, new[] { GeneralSettings.ButtonSoundEnabled, GeneralSettings.KeepGameScreenAwake, GeneralSettings.BackgroundSoundEnabled });
 			Assert.Equal(new[] { -1, 3, 1 }, new[] { "timeout", "score", "blankTile" }.Select(k => PlayerPrefs.GetInt("BelrafenPath_" + k)));
 			Assert.Equal(new[] { false, true, true, true, false, false, true, false, false, true }, Toggles(BuildMenu()));
 
@@ -332,6 +332,7 @@ namespace Tordatia.Tests
 		public void Job8_GeneralSettingsButtons_GlowWhenOnAndPressFlips()
 		{
 			GeneralSettings.BackgroundSoundEnabled = true;
+			List<AudioSource> music = (List<AudioSource>)Get(MakeSound(), "musicSources");
 			SettingsController ctrl = Make("Settings", null, typeof(SettingsController)).GetComponent<SettingsController>();
 			Dictionary<string, UISprite> sprites = new Dictionary<string, UISprite>();
 			foreach (string name in new[] { "ButtonKeepGameScreenAwake", "ButtonBackgroundSound", "ButtonSound" })
@@ -348,12 +349,26 @@ namespace Tordatia.Tests
 				Click(sprite.transform.parent.gameObject);
 			Assert.Equal(new[] { "path-scoreled-on@2x", "path-scoreled@2x", "path-scoreled-on@2x" }, sprites.Values.Select(s => s.spriteName));
 			Assert.Equal(new[] { true, false, true }, new[] { GeneralSettings.KeepGameScreenAwake, GeneralSettings.BackgroundSoundEnabled, GeneralSettings.ButtonSoundEnabled });
+
+			// Background sound is the music setting: it mutes the scene's music and shows in the menu's toggle.
+			Host.Frame();
+			Assert.True(music[1].isPlaying && music[1].mute);
+			SettingsMenu menu = BuildMenu();
+			UIToggle musicToggle = (UIToggle)Get(menu, "musicToggle");
+			Assert.False(musicToggle.value);
+			musicToggle.value = true;
+			menu.onMusicToggle();
+			Host.Frame();
+			Assert.False(music[1].mute);
+			Make("Settings", null, typeof(SettingsController));
+			Host.Frame();
+			Assert.Equal("path-scoreled-on@2x", sprites["ButtonBackgroundSound"].spriteName);
 		}
 
 		[Fact]
 		public void Job9_MusicAndSounds_SceneMusicPlaysMutesAndOneSourcePerClip()
 		{
-			GeneralSettings.ButtonMusicEnabled = true;
+			GeneralSettings.BackgroundSoundEnabled = true;
 			SoundSettingsController sound = MakeSound();
 			List<AudioSource> music = (List<AudioSource>)Get(sound, "musicSources");
 			Host.Frame();
@@ -370,7 +385,7 @@ namespace Tordatia.Tests
 			Assert.True(sound);
 			Assert.Equal(new[] { false, false, true, false }, music.Select(m => m.isPlaying));
 
-			GeneralSettings.ButtonMusicEnabled = false;
+			GeneralSettings.BackgroundSoundEnabled = false;
 			GeneralSettings.ButtonSoundEnabled = true;
 			Host.Frame();
 			Assert.True(music.All(m => m.mute));
@@ -379,7 +394,7 @@ namespace Tordatia.Tests
 			sound.RegisterMusic(extra);
 			Assert.True(extra.mute);
 
-			GeneralSettings.ButtonMusicEnabled = true;
+			GeneralSettings.BackgroundSoundEnabled = true;
 			SceneManager.LoadScene("DrawHome");
 			Host.Frames(2);
 			Assert.DoesNotContain(music, m => m.mute);

@@ -60,8 +60,8 @@ public class PopupMgr : MonoBehaviour
 				AddButton("No", "No", 150, () => Close(onClose, false));
 				break;
 			case Style.help:
-				AddButton("OK", "OK", -150, () => { SetShowAgain(prefsKey, 1); Close(onClose, true); });
-				AddButton("DontShowAgain", "Don't show again", 150, () => { SetShowAgain(prefsKey, 0); Close(onClose, true); });
+				AddButton("OK", "OK", -150, () => Close(onClose, true));
+				AddButton("DontShowAgain", "Don't show again", 150, () => { PlayerPrefs.SetInt(prefsKey, 0); Close(onClose, true); });
 				break;
 		}
 	}
@@ -86,14 +86,6 @@ public class PopupMgr : MonoBehaviour
 		if (onClose != null)
 		{
 			onClose(confirmed);
-		}
-	}
-
-	private static void SetShowAgain(string prefsKey, int value)
-	{
-		if (!string.IsNullOrEmpty(prefsKey))
-		{
-			PlayerPrefs.SetInt(prefsKey, value);
 		}
 	}
 

@@ -75,16 +75,7 @@ namespace UnityEngine
 			while (!done)
 			{
 				IEnumerator routine = routines.Peek();
-				bool more;
-				Host.running.Push(this);
-				try
-				{
-					more = routine.MoveNext();
-				}
-				finally
-				{
-					Host.running.Pop();
-				}
+				bool more = routine.MoveNext();
 				if (done)
 					return;
 				if (!more)

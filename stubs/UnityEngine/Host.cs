@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
-		internal static readonly Stack<Coroutine> running = new Stack<Coroutine>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		internal static string activeScene = "";
 		static string pendingScene;

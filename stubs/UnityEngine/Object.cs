@@ -286,11 +286,6 @@ namespace UnityEngine
 			return gameObjectRef.GetComponent<T>();
 		}
 
-		public T[] GetComponents<T>()
-		{
-			return gameObjectRef.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return gameObjectRef.GetComponentInChildren<T>();
@@ -371,12 +366,6 @@ namespace UnityEngine
 				if (co.methodName == methodName)
 					co.Stop();
 			}
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.Stop();
 		}
 
 		public void StopAllCoroutines()

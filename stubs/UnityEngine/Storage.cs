@@ -116,10 +116,9 @@ namespace UnityEngine
 	{
 		public WWW(string url)
 		{
-			string path = url.StartsWith("file://") ? url.Substring(7) : url;
 			try
 			{
-				bytes = File.ReadAllBytes(path);
+				File.ReadAllBytes(url);
 			}
 			catch (Exception e)
 			{
@@ -127,14 +126,7 @@ namespace UnityEngine
 			}
 		}
 
-		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
-
-		public string text
-		{
-			get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); }
-		}
 
 		public void Dispose()
 		{

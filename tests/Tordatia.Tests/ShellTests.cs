@@ -202,7 +202,6 @@ namespace Tordatia.Tests
 			popup = ShowHome();
 			Assert.Equal("Alert", Title(popup));
 			Click(popup.transform.Find("OK").gameObject);
-			Assert.Equal(1, PlayerPrefs.GetInt("show-recalibrate-alert"));
 			Host.Frame();
 
 			Host.Pause(true);

@@ -42,7 +42,6 @@ namespace Tordatia.Tests
 			Click(GameObject.Find("OK"));
 			Host.Frame();
 			Assert.False(PopupMgr.PopupIsShowing);
-			Assert.Equal(1, PlayerPrefs.GetInt("help-challenge"));
 
 			// without a text the picture shows; "don't show again" stores 0 and the next opening shows nothing
 			Set(help, "helpText", "");

@@ -42,7 +42,10 @@ public abstract class BaseSceneController : MonoBehaviour
 
 		OnSceneStart();
 
-		
+		if (currPanel != null && currPanel.GetComponent<Luck.AnimationController>())
+		{
+			StartCoroutine(currPanel.GetComponent<Luck.AnimationController>().PlayFadeIn(null));
+		}
 	}
 
 	private void InitializePanelList()

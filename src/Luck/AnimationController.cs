@@ -9,12 +9,11 @@ namespace Luck
 	{
 		[SerializeField] private float fadeTime = 0.25f;
 
-		// Shows the object, lets the scene's controller fill it, then fades it in.
+		// Shows the object, lets the scene's controllers fill it, then fades it in.
 		public IEnumerator PlayFadeIn(System.Action callback = null)
 		{
 			gameObject.SetActive(true);
-			BaseSceneController sceneController = FindObjectOfType<BaseSceneController>();
-			if (sceneController)
+			foreach (BaseSceneController sceneController in FindObjectsOfType<BaseSceneController>())
 			{
 				sceneController.PopulatePanel(gameObject);
 			}
@@ -33,7 +32,7 @@ namespace Luck
 			}
 		}
 
-		// Fades the object out, hides it and tells the scene's controller.
+		// Fades the object out, hides it and tells the scene's controllers.
 		public IEnumerator PlayFadeOut(System.Action callback = null)
 		{
 			float start = Time.time;
@@ -49,8 +48,7 @@ namespace Luck
 			{
 				callback();
 			}
-			BaseSceneController sceneController = FindObjectOfType<BaseSceneController>();
-			if (sceneController)
+			foreach (BaseSceneController sceneController in FindObjectsOfType<BaseSceneController>())
 			{
 				sceneController.OnAnimationEnd(gameObject);
 			}

@@ -196,12 +196,12 @@ namespace Tordatia.Tests
 				Message(Message(button, menu, "OnMazeSelection"), menu, "HideFlower");
 				counts[n - 2] = button.GetComponent<UISprite>();
 			}
+			go.GetComponent<UIButton>().isEnabled = false;
 			Host.Frame();
 
-			// the panel's first fade-in chooses 2 players (the host starts it: no script fades the panel in as LuckMenu opens)
-			AnimationController fade = panel.GetComponent<AnimationController>();
-			menu.StartCoroutine(fade.PlayFadeIn());
+			// the menu's front panel fades in as LuckMenu opens: 2 players chosen, Go resolved
 			Assert.Equal(new[] { "on", "off", "off" }, counts.Select(c => c.spriteName));
+			Assert.True(go.GetComponent<UIButton>().isEnabled);
 
 			// the scroll brought Equilibrium to the centre: Go is off for 3 players, on for 4
 			view.transform.localPosition = new Vector3(-300, 0, 0);
@@ -213,7 +213,7 @@ namespace Tordatia.Tests
 
 			// a later fade-in keeps the choice
 			Host.Frames(30);
-			menu.StartCoroutine(fade.PlayFadeIn());
+			menu.StartCoroutine(panel.GetComponent<AnimationController>().PlayFadeIn());
 			Click(go);
 			Host.Frame();
 			Assert.Equal(4, PlayerPrefs.GetInt("Private-LuckGame-Players"));

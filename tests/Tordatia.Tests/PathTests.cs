@@ -190,6 +190,38 @@ namespace Tordatia.Tests
 		}
 
 		[Fact]
+		public void Job32_PathMainHeader_OpensGamePlayAgainAfterBack()
+		{
+			// the scene's controller is made before the header: each fade reaches both
+			BuildScene(false);
+			GameObject panel = game.gameObject;
+			panel.SetActive(false);
+			panel.AddComponent<UIPanel>();
+			panel.AddComponent<Luck.AnimationController>();
+			GameObject pathMenu = Make("PathMenu", null, typeof(UIPanel), typeof(Luck.AnimationController));
+			pathMenu.GetComponent<UIPanel>().depth = 2;
+			Draw.Header header = Make("Header", null, typeof(Draw.Header)).GetComponent<Draw.Header>();
+			Set(header, "panelArr", new[] { pathMenu, panel });
+			GameObject open = Make("StartPathButton", null, typeof(UIButtonMessage)), back = Make("Back", null, typeof(UIButtonMessage));
+			foreach (UIButtonMessage message in new[] { open, back }.Select(b => b.GetComponent<UIButtonMessage>()))
+			{
+				message.target = header.gameObject;
+				message.functionName = "ButtonClicked";
+			}
+			Host.Frame();
+
+			foreach (GameObject button in new[] { open, back, open })
+			{
+				Click(button);
+				Host.Frames(30);
+			}
+			Assert.True(panel.activeSelf);
+			Assert.False(pathMenu.activeSelf);
+			Assert.Equal(2, Board().Split(' ').Length);
+			Assert.True(Shown(modeButtons[0]));
+		}
+
+		[Fact]
 		public void Job33_PlayingTurns_PlaceRotateBlankMenuAndTimer()
 		{
 			PlayerPrefs.SetInt("BelrafenPath_blankTile", 1);

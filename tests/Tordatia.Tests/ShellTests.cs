@@ -343,6 +343,7 @@ namespace Tordatia.Tests
 			}
 			Host.Frame();
 			Assert.Equal(new[] { "path-scoreled@2x", "path-scoreled-on@2x", "path-scoreled@2x" }, sprites.Values.Select(s => s.spriteName));
+			Assert.False(music[1].mute);
 
 			foreach (UISprite sprite in sprites.Values)
 				Click(sprite.transform.parent.gameObject);

@@ -433,6 +433,9 @@ public class BelrafenTilesGamePlayController : MonoBehaviour
     /// </summary>
     void ClearBoard()
     {
+        //stop the old board's pending start release and placements
+        StopAllCoroutines();
+
         //destroy all tiles on the board
         int ChildCount = gridParent.transform.childCount;
         for (int i = 0; i < ChildCount; i++)

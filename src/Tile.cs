@@ -110,7 +110,7 @@ public class Tile : MonoBehaviour {
 	/// </summary>
 	/// <param name="angle">Angle.</param>
 	public void RotateToAngle(float angle){
-		int rotate = (int) (angle/90);
+		int rotate = Mathf.RoundToInt(angle/90);
 		int absRotate = Mathf.Abs(rotate);
 		for(int i = 0; i < absRotate; i++){
 			if(rotate < 0){

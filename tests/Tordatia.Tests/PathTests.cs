@@ -187,6 +187,12 @@ namespace Tordatia.Tests
 			Assert.NotEqual(blue.ActiveTurn, red.ActiveTurn);
 			Assert.True(player2Panel.activeSelf);
 			Assert.True(Shown(modeButtons[3]) && !Shown(modeButtons[0]) && !Shown(modeButtons[2]));
+
+			// a tile laid a quarter turn round opens the side that it shows
+			Tile turned = UnityEngine.Object.Instantiate(TilePrefab("Turned", false, false, false, true)).GetComponent<Tile>();
+			turned.transform.rotation = Quaternion.Euler(0, 0, 90);
+			Host.Frame();
+			Assert.True(turned.up && !turned.right);
 		}
 
 		[Fact]
@@ -284,6 +290,15 @@ namespace Tordatia.Tests
 			Host.Frames(50, 1f);
 			Assert.True(Board().Split(' ').Count(t => t.EndsWith("Straight")) >= 3, Board());
 			Assert.True(blue.ActiveTurn);
+
+			// a new game started before the start is freed keeps its own start
+			Click(modeButtons[0]);
+			Host.Frames(3);
+			Click(cells[1]);
+			Host.Frames(2);
+			Click(modeButtons[0]);
+			Host.Frames(60, 0.1f);
+			Assert.Equal("0:start 24:end", Board());
 		}
 
 		[Fact]

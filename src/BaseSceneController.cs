@@ -91,7 +91,7 @@ public abstract class BaseSceneController : MonoBehaviour
 	{
 		foreach (var panel in panelList)
 		{
-			if (panel.name.Equals(panelName))
+			if (panel && panel.name.Equals(panelName))
 			{
 				return panel;
 			}

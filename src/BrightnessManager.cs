@@ -12,6 +12,8 @@ public class BrightnessManager : MonoSingleton<BrightnessManager>
     private float originalValue = 0;
 
     private float lastValue = 0;
+    // the raise is posted to the UI thread; until it applies, the screen still reads the original value
+    private bool raisePending = false;
 
     public OnChangeFromOutsideDelegate onChangeFromOutside;
 
@@ -26,6 +28,7 @@ public class BrightnessManager : MonoSingleton<BrightnessManager>
 
             this.restoreOnExit = true;
             this.originalValue = value;
+            this.raisePending = true;
 
             this.lastValue = threshold;
         }
@@ -45,6 +48,11 @@ public class BrightnessManager : MonoSingleton<BrightnessManager>
     void Update()
     {
         float value = BrightnessController.GetBrightness();
+        if (this.raisePending && value == this.originalValue)
+        {
+            return;
+        }
+        this.raisePending = false;
         if (value != lastValue)
         {
             this.lastValue = value;
@@ -70,6 +78,7 @@ public class BrightnessManager : MonoSingleton<BrightnessManager>
             {
                 BrightnessController.SetBrightness(threshold);
                 this.lastValue = threshold;
+                this.raisePending = true;
             }
         }
     }

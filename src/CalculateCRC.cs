@@ -41,6 +41,10 @@ public class CalculateCRC
     {
         BlockCRCs = new uint[numBlocks];
         uint crc = kCRCSeed;
+        if (numBlocks == 0)
+        {
+            return this.finalCRC(crc);
+        }
         for (uint i = 0; i < numBlocks - 1; i++)
         {
             BlockCRCs[i] = crc = this.updateCRC(crc, data, (int)(i * blockSize), (int)blockSize);

@@ -31,6 +31,7 @@ public class HomeHeader : MonoBehaviour
 
         if (clickedObject.gameObject.name == "About")
         {
+            LastClickedItem = string.Empty;
             SceneManager.LoadScene("Home");
             return;
         }

@@ -160,9 +160,9 @@ public abstract class TouchHandler : MonoBehaviour
 				{
 					if (touchStarted || touchIsMoving)
 					{
-						ResetAllVarOnTouchEnd();
-
 						OnTouchEnd(currMousePos, duration, touchType);
+
+						ResetAllVarOnTouchEnd();
 					}
 				}
 			}
@@ -177,8 +177,6 @@ public abstract class TouchHandler : MonoBehaviour
 
 			duration = Time.time - touchStartTime;
 
-			deltaMove = currMousePos - prevMousePos;
-
 
 			#endregion
 
@@ -190,6 +188,8 @@ public abstract class TouchHandler : MonoBehaviour
 
 
 					currMousePos = Input.GetTouch(i).position;
+
+					deltaMove = currMousePos - prevMousePos;
 
 					if (Input.GetTouch(i).phase == TouchPhase.Began)
 					{
@@ -212,8 +212,8 @@ public abstract class TouchHandler : MonoBehaviour
 					else
 					{
 
-						ResetAllVarOnTouchEnd();
 						OnTouchEnd(currMousePos, duration, touchType);
+						ResetAllVarOnTouchEnd();
 
 					}
 

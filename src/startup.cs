@@ -44,12 +44,14 @@ public class startup : MonoBehaviour
                     Debug.LogError("Could not get OBB expansion path! Exiting.");
                     Application.Quit();
                     yield return null;
+                    yield break;
                 }
             }
             else
             {
                 Debug.LogError("Need to load expansion pack, but not running Android!  Something is very, very wrong...");
                 Application.Quit();
+                yield break;
             }
         }
         Jalvavel.MonoSingleton<Scanner>.InitSingleton();

@@ -86,7 +86,7 @@ namespace Jalvavel
 
 			public float Float(string attributeKey, float def = 0.0f)
 			{
-				return float.TryParse(Str(attributeKey), out float value) ? value : def;
+				return float.TryParse(Str(attributeKey), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value) ? value : def;
 			}
 
 			public int Int(string attributeKey, int def = 0)
@@ -330,7 +330,7 @@ namespace Jalvavel
 				using (StreamReader streamReader = new StreamReader(xmlFileName))
 				{
 					LoadFromString(streamReader.ReadToEnd());
-					return true;
+					return root != null;
 				}
 			}
 			catch (Exception exception)

@@ -144,7 +144,7 @@ namespace Jalvavel
 
 		private static void Propagate(Levels msgLevel, object msg)
 		{
-			ElogHub.SubmitMessage(typeof(T), ToHubLevel(msgLevel), msg.ToString());
+			ElogHub.SubmitMessage(typeof(T), ToHubLevel(msgLevel), Convert.ToString(msg));
 		}
 
 		private static ElogHub.Levels ToHubLevel(Elog<T>.Levels level)

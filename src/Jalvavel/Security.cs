@@ -191,6 +191,7 @@ namespace Jalvavel
 			catch (Exception e)
 			{
 				Debug.LogError(e.Message);
+				throw;
 			}
 			return Convert.ToBase64String(mStream.ToArray());
 		}
@@ -215,6 +216,7 @@ namespace Jalvavel
 			catch (Exception e)
 			{
 				Debug.LogError(e.Message);
+				throw;
 			}
 			
 			UTF8Encoding enc = new UTF8Encoding();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -162,10 +163,17 @@ namespace Tordatia.Tests
 			Assert.Null(GameObject.FindGameObjectWithTag("HeaderItem"));
 			Assert.True(ctrl.gameObject.activeSelf && uiRoot.activeSelf);
 
+			header.ButtonClicked(Make("Setting"));
 			header.ButtonClicked(Make("About"));
 			Host.Frame();
 			Assert.Null(GameObject.Find("Header"));
 			Assert.Equal("Home", SceneManager.GetActiveScene().name);
+
+			// in the reloaded Home, Setting opens again
+			ctrl = Build<HomeController>("Home", "TuneUpPanel", Make("TuneUp"), "GetTordatiaPanel", Make("Get"), "AboutPanel", Make("About"), "UIRoot", Make("UIRoot"));
+			Make("Panels");
+			Build<HomeHeader>("Header", "Home", ctrl.gameObject, "UIRoot", ctrl.UIRoot).ButtonClicked(Make("Setting"));
+			Assert.NotNull(GameObject.FindGameObjectWithTag("HeaderItem"));
 
 			GameObject game = Make("LuckMain");
 			Make("Home", null, typeof(HomeController)).GetComponent<HomeController>().ButtonClicked(Make("Continue", game));
@@ -441,6 +449,18 @@ namespace Tordatia.Tests
 			Assert.Equal(3, copy.Child("item", "a").Int("n"));
 			Assert.Equal(2, copy.Children("list").Count());
 			Assert.Null(Config.CreateFromString("<c>"));
+
+			// dotted decimals read the same under a comma-decimal locale
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(1.5f, a.Float("f"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
@@ -472,6 +492,8 @@ namespace Tordatia.Tests
 				Config.MarkDirty();
 			}
 			Assert.False(Config.LoadFromFile(file + ".missing"));
+			File.WriteAllText(file, "<config>");
+			Assert.False(Config.LoadFromFile(file));
 		}
 
 		static readonly List<string> hubMessages = new List<string>();

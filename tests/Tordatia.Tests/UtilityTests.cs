@@ -35,6 +35,10 @@ namespace Tordatia.Tests
 			string secret = Security.Encrypt("Tordatia player 42", "Key8Byte");
 			Assert.NotEqual("Tordatia player 42", secret);
 			Assert.Equal("Tordatia player 42", Security.Decrypt(secret, "Key8Byte"));
+			// a failure reaches the caller, not an empty or partial text
+			Assert.ThrowsAny<Exception>(() => Security.Encrypt("Tordatia player 42", "Key7Byt"));
+			Assert.ThrowsAny<Exception>(() => Security.Decrypt(secret, "Key7Byt"));
+			Assert.ThrowsAny<Exception>(() => Security.Decrypt(secret, "OtherKey"));
 		}
 
 		[Fact]

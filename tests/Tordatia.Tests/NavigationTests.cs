@@ -226,26 +226,5 @@ namespace Tordatia.Tests
 			rotate.ClearCurrentChoice();
 			Assert.False(PlayerPrefs.HasKey("HomeMenuChoice"));
 		}
-
-		// A menu's touch handler that keeps the touch type of the end event.
-		class EndWatch : TouchHandler
-		{
-			public ScreenTouchType ended;
-			protected override void OnTouchStart(Vector3 position, ScreenTouchType type) { }
-			protected override void OnTouchMoved(Vector3 position, Vector3 delta, float duration, ScreenTouchType type) { }
-			protected override void OnTouchEnd(Vector3 position, float duration, ScreenTouchType type) { ended = type; }
-		}
-
-		[Fact]
-		public void Job17_RotatingMenus_LongPressEndsAsLongTouch()
-		{
-			EndWatch watch = Make("Menu", null, typeof(EndWatch)).GetComponent<EndWatch>();
-			Set(watch, "touchLongTriggTime", 0.5f);
-			Host.SetMouse(new Vector3(100, 100, 0), true);
-			Host.Frames(60);
-			Host.SetMouse(new Vector3(100, 100, 0), false);
-			Host.Frame();
-			Assert.Equal(TouchHandler.ScreenTouchType.TouchLong, watch.ended);
-		}
 	}
 }

@@ -335,6 +335,7 @@ namespace Draw
 			else {
 				codes_remaining = new GameObject("", typeof(AllowedCodes)).GetComponent<AllowedCodes>();
 			}
+			if(codes_used) Destroy(codes_used.gameObject);
 			codes_used = new GameObject("", typeof(AllowedCodes)).GetComponent<AllowedCodes>();
 		}
 
@@ -815,7 +816,7 @@ namespace Draw
 					{
 						draggingGameObj.gameObject.transform.position = new Vector3() { x = item.gameObject.transform.position.x, y = item.gameObject.transform.position.y, z = 0.0f };
 						draggingGameObj.gameObject.transform.rotation = item.gameObject.transform.rotation;
-						DestroyCode(item, false);
+						DestroyCode(item, isChallengeMode);
 						break;
 					}
 				}
@@ -907,9 +908,8 @@ namespace Draw
 				Color32[] pixels = IconUtil.ResizeImage(tex.GetPixels32(), 
 					                   tex.width, tex.height, levelTex.width, levelTex.height);
 
-				if (!tex) {
-					tex = new Texture2D(levelTex.width, levelTex.height, TextureFormat.ARGB32, false);
-				}
+				Object.Destroy(tex);
+				tex = new Texture2D(levelTex.width, levelTex.height, TextureFormat.ARGB32, false);
 				tex.SetPixels32(pixels);
 			}
 			Graphics.Blit(tex, levelTex);
@@ -972,7 +972,7 @@ namespace Draw
 		void RemoveCodesPaths()
 		{
 			if(codes_remaining) {
-				Destroy(codes_remaining);
+				Destroy(codes_remaining.gameObject);
 				codes_remaining = null;
 			}
 			GameObject[] CodesPaths = GameObject.FindGameObjectsWithTag("SetPath");
@@ -1062,7 +1062,7 @@ namespace Draw
 			if(!colorTex)
 			{
 				colorTex = new RenderTexture(RenderTexWidth, RenderTexHeight, 0, RenderTextureFormat.ARGB32);
-				levelTex.filterMode = FilterMode.Bilinear;
+				colorTex.filterMode = FilterMode.Bilinear;
 			}
 			if(!clear_mat) {
 				Shader tmpShader = Shader.Find("Custom/Line"); 

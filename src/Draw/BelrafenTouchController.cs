@@ -26,6 +26,7 @@ namespace Draw
     void Awake()
     {
       belrafenTouch = GetComponent<BelrafenTouch>();
+      ChangeColor(Color.black);
       OnOpacityChange(1.0f);
       OnSizeChange(1.0f);
     }
@@ -40,12 +41,14 @@ namespace Draw
 
     public void OnOpacityChange(float val)
     {
-      belrafenTouch.SelectedColor = new Color(0, 0, 0, opacity);
+      opacity = val;
+      Color color = belrafenTouch.SelectedColor;
+      belrafenTouch.SelectedColor = new Color(color.r, color.g, color.b, opacity);
     }
 
     public void OnSizeChange(float val)
     {
-      belrafenTouch.SelectedSize = lineThickness;
+      belrafenTouch.SelectedSize = lineThickness * val;
     }
 
   }

@@ -181,7 +181,7 @@ namespace Draw{
 			}
 			else if (name == "zigzag") {
 				codes = "RYKMC";
-				choice.GetComponentInChildren<UILabel>().text = "ZIGAG";
+				choice.GetComponentInChildren<UILabel>().text = "ZIGZAG";
 			}
 			else if (name == "backwalk") {
 				codes = "RCMKY";
@@ -205,7 +205,7 @@ namespace Draw{
 			}
 			else if (name == "lose") {
 				codes = "RMBC";
-				choice.GetComponentInChildren<UILabel>().text = "WIN2";
+				choice.GetComponentInChildren<UILabel>().text = "LOSE";
 			}
 			else if (name == "u turn") {
 				codes = "RYCY";

@@ -36,6 +36,7 @@ namespace Draw {
 
         int noOfPlayersSelected = 2;
         bool started = false;
+        bool skipping = false;
 
         [SerializeField]
         AudioClip outcomeButtonSource;
@@ -44,8 +45,9 @@ namespace Draw {
         void Update()
         {
             HeaderSkip skip = (HeaderSkip)FindObjectOfType(typeof(HeaderSkip));
-            if (skip)
+            if (skip && !skipping)
             {
+                skipping = true;
                 StartCoroutine(Skip());
             }
         }
@@ -67,6 +69,7 @@ namespace Draw {
                 }
                 else
                 {
+                    skipping = false;
                     Destroy(obj);
                 }
             }
@@ -146,7 +149,7 @@ namespace Draw {
                                 nextPanel.gameObject.name == "Faq" ||
                                 nextPanel.gameObject.name == "RulesPanel" ||
                                 nextPanel.gameObject.name == "HowToPlay") {
-                                LoadLabel (nextPanel.gameObject.name);
+                                LoadLabel (nextPanel.gameObject.name == "RulesPanel" ? "Rules" : nextPanel.gameObject.name);
                             } else {
                                 //force empty label
                                 TitleLabel.GetComponent<UITexture>().mainTexture = null;

@@ -122,6 +122,10 @@ namespace Draw
 		{
 			if (dialog != null)
 			{
+				foreach (UITexture preview in dialog.GetComponentsInChildren<UITexture>())
+				{
+					Destroy(preview.mainTexture);
+				}
 				Destroy(dialog);
 				dialog = null;
 			}

@@ -197,35 +197,42 @@ namespace Draw {
 
       // put save on different thread
       string path = MakeSaveFilePath(name, timestamp);
+      string error = null;
       Thread thread = new Thread(
 
       // thread function
       () => {
-        using (BinaryWriter writer = new BinaryWriter(File.Open(path, FileMode.Create))) {
-          writer.Write(VERSION);
-          writer.Write(game.codeObjects.Length);
-          foreach (CodeObject codeObject in game.codeObjects) {
-            writer.Write(codeObject.code);
-            writer.Write(codeObject.flashing);
-            writer.Write((double)codeObject.position.x);
-            writer.Write((double)codeObject.position.y);
-            writer.Write((double)codeObject.position.z);
-            writer.Write((double)codeObject.orientation.x);
-            writer.Write((double)codeObject.orientation.y);
-            writer.Write((double)codeObject.orientation.z);
-            writer.Write((double)codeObject.orientation.w);
+        try {
+          using (BinaryWriter writer = new BinaryWriter(File.Open(path, FileMode.Create))) {
+            writer.Write(VERSION);
+            writer.Write(game.codeObjects.Length);
+            foreach (CodeObject codeObject in game.codeObjects) {
+              writer.Write(codeObject.code);
+              writer.Write(codeObject.flashing);
+              writer.Write((double)codeObject.position.x);
+              writer.Write((double)codeObject.position.y);
+              writer.Write((double)codeObject.position.z);
+              writer.Write((double)codeObject.orientation.x);
+              writer.Write((double)codeObject.orientation.y);
+              writer.Write((double)codeObject.orientation.z);
+              writer.Write((double)codeObject.orientation.w);
+            }
+            writer.Write((int)game.gameType);
+            writer.Write(game.playgroundNum);
+            writer.Flush();
           }
-          writer.Write((int)game.gameType);
-          writer.Write(game.playgroundNum);
-          writer.Flush();
+        } catch (Exception e) {
+          error = "Save exception: "+e;
         }
       });
 
       // wait for thread complete
       yield return StartCoroutine(Util.start_and_wait_for_thread(thread));
 
-      // Save the optional background image
-      if (game.backgroundImage != null) {
+      if (error != null) Debug.LogWarning(error);
+
+      // Save the optional background image, when the game was saved
+      if (error == null && game.backgroundImage != null) {
 
         bool backgroundImageSaved = false;
         MonoSingleton<PhotoAlbum>.Instance.Save(MakeFileName(name, timestamp) + ".png", game.backgroundImage, (string filename) => {

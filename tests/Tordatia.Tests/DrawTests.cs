@@ -218,6 +218,16 @@ namespace Tordatia.Tests
 			Mouse(1, -2, false, 1f / 60f);
 			Assert.Single(BelrafenTouch.StartingTouches);
 			Assert.Single(BelrafenTouch.EndingTouches);
+
+			// the opacity and size controls keep the chosen colour and scale the brush
+			Click(GameObject.Find("Green"));
+			board.SendMessage("OnOpacityChange", 0.5f);
+			board.SendMessage("OnSizeChange", 2f);
+			Assert.Equal(new Color(0, 1, 0, 0.5f), BelrafenTouch.selectedColor);
+			Mouse(-3, 2, true, 1f / 60f);
+			Mouse(1, 2, true, 1f / 60f);
+			v = Ribbon();
+			Assert.Equal(2 * width, Vector3.Distance(v[0], v[1]), 4);
 		}
 
 		[Fact]
@@ -391,6 +401,7 @@ namespace Tordatia.Tests
 				GameObject level = new GameObject("Level" + n);
 				Host.AddResource("challenge/" + n, level);
 				level.AddComponent<AllowedCodes>().TurnLeft = 1;
+				level.GetComponent<AllowedCodes>().TurnRight = 1;
 				Host.AddResource("challenge/Solutions/" + n, new GameObject("Solution" + n));
 			}
 			ChooseLevel("challenge_12");
@@ -414,6 +425,13 @@ namespace Tordatia.Tests
 			Host.Frame();
 			Assert.Empty(Codes());
 			Assert.Equal("1", turnLeft.GetComponent<UILabel>().text);
+			Assert.True(turnLeft.transform.parent.gameObject.activeSelf);
+			// a code dropped onto another replaces it and gives its count back
+			DropCode(-2, 1);
+			Click(Button("right", GameObject.Find("ChoicePanel"), "ChoiceClicked"));
+			DropCode(-1.95f, 1.05f);
+			Host.Frame();
+			Assert.Equal("right", Codes().Single().GetComponent<CodeName>().code_name);
 			Assert.True(turnLeft.transform.parent.gameObject.activeSelf);
 
 			Transform solution = board.transform.Find("Solution12(Clone)");
@@ -547,6 +565,17 @@ namespace Tordatia.Tests
 			Transform list = GameObject.Find("SaveLoadDialog").transform;
 			Assert.Equal("alpha", list.Find("File0/Name").GetComponent<UILabel>().text);
 			Assert.Null(list.Find("File1"));
+
+			// a background of another size is fitted to the canvas
+			Texture2D big = new Texture2D(128, 96);
+			big.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 255, 255), 128 * 96).ToArray());
+			File.WriteAllBytes(Directory.GetFiles(Path.Combine(dataDir, "photos"), "*-alpha.png").Single(), big.EncodeToPNG());
+			LoadDialog("File0", "Load");
+			Assert.All(Pixels(levelTex), p => Assert.Equal(new Color32(0, 0, 255, 255), p));
+
+			// a save that can't be written (a name too long for a file) ends, and leaves no file
+			Save(new string('n', 300));
+			Assert.Single(Directory.GetFiles(root, "*.game"));
 		}
 
 		[Fact]

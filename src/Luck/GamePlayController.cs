@@ -236,8 +236,6 @@ namespace Luck
 				obj.SetActive(false);
 			}
 
-			CellPlayerDict = new Dictionary<GameObject, Player>();
-
 			// activate game graphics based on user-selected game
 			switch (currSelectedGame)
 			{
@@ -661,6 +659,7 @@ namespace Luck
 
 					if (!belrafenLuckGameInProgress)
 					{
+						yield return new WaitForSeconds(playerFadeSpeed);	// let the fade-out end first
 						foreach (GameObject avtr in avatarList)
 						{
 							StartCoroutine(avtr.GetComponent<AnimationController>().PlayFadeIn(null));
@@ -672,7 +671,7 @@ namespace Luck
 					for (int i = 0; i < avatarList.Count; i++)
 					{
 						GameObject a1 = avatarList[i];
-						int j = UnityEngine.Random.Range(0, (avatarList.Count) - 1);
+						int j = UnityEngine.Random.Range(0, avatarList.Count);
 						GameObject a2 = avatarList[j];
 
 						Vector3 tmpPos = a1.transform.position;
@@ -745,9 +744,7 @@ namespace Luck
 						{
 							// negative indicates a pre-loaded game - gotta find the player by pre-selection 
 							// id is embedded in the pre-loaded game object
-							idInt = (idInt + 1) * -1;
-
-							string pre = game1.playerPresets[idInt];
+							string pre = game1.playerPresets[Array.IndexOf(game1.players, it)];
 							for (int l = 0; l < this.preloadedGames[this.noofPlayersSelected - 2].transform.childCount; l++)
 							{
 								GameObject preGame = this.preloadedGames[this.noofPlayersSelected - 2].transform.GetChild(l).gameObject;
@@ -797,6 +794,7 @@ namespace Luck
 						{
 							lbSp.transform.GetChild(0).gameObject.SetActive(false); //loaded from a saved game. No unique description info to show
 							thisPlayer.GetComponentInChildren<ImageClip>().main = this.defaultTexture;
+							this.cellPlayerDict.Remove(thisPlayer);
 						}
 					}
 
@@ -854,6 +852,7 @@ namespace Luck
 				{
 					lbSp.transform.GetChild(0).gameObject.SetActive(false);
 					thisPlayer.GetComponentInChildren<ImageClip>().main = this.defaultTexture;
+					this.cellPlayerDict.Remove(thisPlayer);
 				}
 			}
 

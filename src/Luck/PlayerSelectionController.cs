@@ -146,7 +146,7 @@ namespace Luck
 		public void DeleteCell(GameObject deleteCell)
 		{
 			int deleteCellId = Int32.Parse(deleteCell.name);
-			Player removePlayer = gameObject.AddComponent<Player>() ;
+			Player removePlayer = null;
 			
 			foreach(Player player in gamePlayController.AssignedPlayersList)
 			{
@@ -157,7 +157,7 @@ namespace Luck
 				}
 			}
 			
-			if(removePlayer.Id != "-1")
+			if(removePlayer != null)
 			{
 				gamePlayController.RemovePlayerFromOutcomes(removePlayer);
 			}
@@ -167,6 +167,11 @@ namespace Luck
 			}
 			
 			SavedGameManager.DeletePlayer(deleteCellId);
+			foreach (Player player in new HashSet<Player>(gamePlayController.CellPlayerDict.Values))
+			{
+				// the cells refer to saved players by index too: the later ones move down
+				if (Int32.Parse(player.Id) > deleteCellId) player.Id = (Int32.Parse(player.Id) - 1).ToString();
+			}
 			
 			gamePlayController.PopulatePlayersList();
 
@@ -239,7 +244,7 @@ namespace Luck
 			float to_y = to.transform.position.y;
 			float to_z = to.transform.position.z;
 
-			while (to.transform.position.x != from.transform.position.x) 
+			while (Mathf.Abs(to.transform.position.x - from.transform.position.x) > 0.001f) 
 			{
 
 				yield return new WaitForEndOfFrame ();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 using Debug = UnityEngine.Debug;
@@ -109,6 +110,13 @@ namespace Luck
                     }
                 }
                 mPlayers = tmp;
+                for (int g = 0; g < mGames.Length; ++g)
+                {
+                    // saved games refer to players by index: drop the deleted one, move the later ones down
+                    int[] players = mGames[g].players;
+                    mGames[g].playerPresets = mGames[g].playerPresets.Where((pre, j) => players[j] != ind).ToArray();
+                    mGames[g].players = players.Where(p => p != ind).Select(p => p > ind ? p - 1 : p).ToArray();
+                }
                 Flush();
             }
         }
@@ -116,6 +124,7 @@ namespace Luck
         public static void UpdatePlayer(int ind, Player player)
         {
             mPlayers[ind] = player;
+            Flush();
         }
 
         public static void SaveGame(Game game)
@@ -196,10 +205,9 @@ namespace Luck
                     w.Close();
                 }
             }
-            catch
+            catch (Exception e)
             {
-                mPlayers = new Player[0];
-                mGames = new Game[0];
+                Debug.LogError("SavedGameManager: save failed: " + e.Message);
             }
         }
 

@@ -246,8 +246,9 @@ namespace Tordatia.Tests
 			Assert.True(vortex.activeInHierarchy);
 			Assert.Equal(1f, maze.GetComponent<UIPanel>().alpha);
 			Assert.NotEqual(0f, vortex.transform.Find("1").localEulerAngles.z);
-			// two players swap places in each of the three shuffles
-			Assert.Equal(second, cells[0].transform.position);
+			// the shuffles swap the two players at random: each stands on one of the two places
+			Assert.Contains(cells[0].transform.position, new[] { first, second });
+			Assert.NotEqual(cells[0].transform.position, cells[1].transform.position);
 			Assert.True(cells[0].activeSelf && cells[1].activeSelf);
 
 			Click(stopBtn);
@@ -258,6 +259,11 @@ namespace Tordatia.Tests
 			Assert.False(maze.activeSelf);
 			Assert.True(menu.activeSelf);
 			Assert.True(startBtn.activeSelf);
+			// a stop before a shuffle ends shows the players again
+			Click(startBtn);
+			Click(stopBtn);
+			Host.Frames(90);
+			Assert.True(cells[0].activeSelf && cells[1].activeSelf);
 
 			Click(toDouble);
 			Host.Frames(30);
@@ -331,6 +337,35 @@ namespace Tordatia.Tests
 			Assert.Equal("", Label(cells[1]));
 			Assert.Same(blank, Picture(cells[1]));
 			Assert.Equal("Zoe", Label(cells[0]));
+
+			// an updated player is saved
+			SavedGameManager.UpdatePlayer(0, new SavedGameManager.Player("Zed", ""));
+			Assert.Equal("Zed", SavedGameManager.Players[0].name);
+		}
+
+		[Fact]
+		public void Job30_Outcomes_DeleteKeepsSavedGamesAndCellsOnTheirPlayers()
+		{
+			SavedGameManager.AddPlayer(new SavedGameManager.Player("Zoe", ""));
+			SavedGameManager.AddPlayer(new SavedGameManager.Player("Max", ""));
+			SavedGameManager.SaveGame(new SavedGameManager.Game(Constants.GameTypes.Vortex, "A", 2, new[] { 1, 0 }, new[] { "-", "-" }, DateTime.Now));
+			SavedGameManager.SaveGame(new SavedGameManager.Game(Constants.GameTypes.Vortex, "B", 2, new[] { -2 }, new[] { "Family" }, DateTime.Now));
+			BuildGame();
+
+			// B holds Family's Bob alone: it takes cell 0, and A's Zoe leaves cell 1
+			play.LoadSelectedGame("1");
+			play.LoadSelectedGame("0");
+			Assert.Equal("Bob", Label(cells[0]));
+			play.SaveGame();
+			Assert.Equal(new[] { -2 }, SavedGameManager.Games[0].players);
+
+			// deleting Zoe: A drops her and finds Max at his new place, as does the cell that holds him
+			play.LoadSelectedGame("2");
+			Click(cells[0].transform.Find("Player").gameObject);
+			Click(outcomeTable.transform.Find("0/Delete").gameObject);
+			Assert.Equal(new[] { 0 }, SavedGameManager.Games[2].players);
+			play.SaveGame();
+			Assert.Equal(new[] { 0 }, SavedGameManager.Games[0].players);
 		}
 
 		[Fact]
@@ -347,6 +382,8 @@ namespace Tordatia.Tests
 			Assert.False(loadPanel.activeSelf);
 			Assert.Equal("Ann", Label(cells[0]));
 			Assert.Equal("Bob", Label(cells[1]));
+			Click(startBtn);
+			Click(stopBtn);
 
 			Click(Message(Make("SaveGameButton"), header, "ButtonClicked"));
 			Assert.True(savePanel.activeSelf);

@@ -87,7 +87,7 @@ namespace Draw{
 					GameObject.Find("slow").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
 			else if(previousCategory == "directioncat") {
-				current_tab++;
+				current_tab = 2;
 				CurrentCategoryName = "directioncat";
 				DirectionCategory.SetActive(true);
 				SpeedCategory.SetActive(false);
@@ -100,7 +100,7 @@ namespace Draw{
 					GameObject.Find("left").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
 			else if(previousCategory == "timercat") {
-				current_tab++;
+				current_tab = 3;
 				CurrentCategoryName = "timercat";
 				TimerCategory.SetActive(true);
 				SpeedCategory.SetActive(false);
@@ -113,7 +113,7 @@ namespace Draw{
 					GameObject.Find("pause").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
 			else if(previousCategory == "movescat") {
-				current_tab++;
+				current_tab = 4;
 				CurrentCategoryName = "movescat";
 				MovesCategory.SetActive(true);
 				SpeedCategory.SetActive(false);
@@ -127,7 +127,7 @@ namespace Draw{
 
 			}
 			else if(previousCategory == "endcat") {
-				current_tab++;
+				current_tab = 5;
 				CurrentCategoryName = "endcat";
 				EndCategory.SetActive(true);
 				SpeedCategory.SetActive(false);

@@ -17,6 +17,12 @@ namespace Draw {
         private int VerticalLimit = 420;
         private int HorizontalLimit = 720;
 
+        void Start() {
+            // statics outlive a scene: the track starts anew, without the destroyed segments of the last
+            SegmentList = new List<GameObject>();
+            direction = "right";
+        }
+
         public static void SetDirection(int angle) {
             if (angle < 90 || angle > 270) {
                 direction = "right";
@@ -242,12 +248,14 @@ namespace Draw {
 
         void OnDoubleClick() {
             IsSingleClicked = false;
+            // its two clicks turn nothing: their waiting checks stop
+            StopAllCoroutines();
 
             if (this.transform.parent.gameObject.transform.childCount == 1)
             { 
                 IsClicked = true;
                 this.gameObject.transform.localEulerAngles = new Vector3(0, 0, this.gameObject.transform.localEulerAngles.z - 45);
-                DrawSelection.SetDirection((int)System.Math.Floor(this.gameObject.transform.eulerAngles.z));
+                DrawSelection.SetDirection((int)System.Math.Round(this.gameObject.transform.eulerAngles.z));
                 StartCoroutine(DisableValue());
             }
         }
@@ -258,12 +266,13 @@ namespace Draw {
             IsSingleClicked = true;
         }
         IEnumerator CheckSingleOrDoubleClicked() {
-            yield return new WaitForSeconds(0.01f);
+            // NGUI sends OnDoubleClick with a second click within 0.35 s
+            yield return new WaitForSeconds(0.35f);
             if (IsSingleClicked) {
                 if (this.transform.parent.gameObject.transform.childCount == 1) {
                     IsClicked = true;
                     this.gameObject.transform.localEulerAngles = new Vector3(0, 0, this.gameObject.transform.localEulerAngles.z - 90);
-                    DrawSelection.SetDirection((int)System.Math.Floor(this.gameObject.transform.eulerAngles.z));
+                    DrawSelection.SetDirection((int)System.Math.Round(this.gameObject.transform.eulerAngles.z));
                     StartCoroutine(DisableValue());
                 }
             }

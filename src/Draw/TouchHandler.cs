@@ -96,6 +96,18 @@ namespace Draw
       return null;
     }
 
+    // The screen position of a finger's touch, else the given one: Input.GetTouch takes an index, and the
+    // indices shift as fingers lift
+    UnityEngine.Vector2 TouchPosition(int fingerId, UnityEngine.Vector2 otherwise)
+    {
+      foreach (UnityEngine.Touch touch in UnityEngine.Input.touches)
+      {
+        if (touch.fingerId == fingerId)
+          return touch.position;
+      }
+      return otherwise;
+    }
+
     IEnumerator ResetRotate()
     {
       yield return new UnityEngine.WaitForSeconds(resetDelay);
@@ -122,9 +134,9 @@ namespace Draw
         // if there is
         if (touchID != -1)
         {
-          UnityEngine.Touch currentTouch = UnityEngine.Input.GetTouch(touchID);
+          UnityEngine.Vector2 currentTouch = TouchPosition(touchID, this.cam.WorldToScreenPoint(currMousePos));
 
-          currMousePos = (UnityEngine.Vector2)this.cam.ScreenToWorldPoint(currentTouch.position);
+          currMousePos = (UnityEngine.Vector2)this.cam.ScreenToWorldPoint(currentTouch);
         }
 
         this.duration = UnityEngine.Time.time - this.touchStartTime;
@@ -180,8 +192,8 @@ namespace Draw
         if (touchID != -1 && touchIDB != -1 && UnityEngine.Input.touchCount >= 2)
         {
 
-          UnityEngine.Vector2 touchPosA = UnityEngine.Input.GetTouch(touchID).position;
-          UnityEngine.Vector2 touchPosB = UnityEngine.Input.GetTouch(touchIDB).position;
+          UnityEngine.Vector2 touchPosA = TouchPosition(touchID, currentTouch);
+          UnityEngine.Vector2 touchPosB = TouchPosition(touchIDB, currentTouchB);
 
           UnityEngine.Vector2 previousDelta = currentTouch - currentTouchB;
           UnityEngine.Vector2 currentDelta = touchPosA - touchPosB;
@@ -264,8 +276,8 @@ namespace Draw
         // Pinch rotation behaviour
         if (touchID != -1 && touchIDB != -1 && UnityEngine.Input.touchCount >= 2)
         {
-          UnityEngine.Vector2 touchPosA = UnityEngine.Input.GetTouch(touchID).position;
-          UnityEngine.Vector2 touchPosB = UnityEngine.Input.GetTouch(touchIDB).position;
+          UnityEngine.Vector2 touchPosA = TouchPosition(touchID, currentTouch);
+          UnityEngine.Vector2 touchPosB = TouchPosition(touchIDB, currentTouchB);
 
           UnityEngine.Vector2 previousDelta = currentTouch - currentTouchB;
           UnityEngine.Vector2 currentDelta = touchPosA - touchPosB;

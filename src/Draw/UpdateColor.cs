@@ -23,7 +23,7 @@ namespace Draw{
 				}
 				gameObject.SetActive(false);
 			}
-			else {
+			else if (colors.Count > 0) {
 				current += 1;
 				if (current % colors.Count == 0) {
 					current = 0;
@@ -35,8 +35,9 @@ namespace Draw{
 		}
 
 		public void SetColors(string input) {
-			StopCoroutine("ShowColor");
+			StopAllCoroutines();
 			colors.Clear();
+			current = 0;
 			for (int i = 0; i < input.Length; i++) {
 				char j = input[i];
 				if (j == 'C') {

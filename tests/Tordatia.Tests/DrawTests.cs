@@ -125,6 +125,8 @@ namespace Tordatia.Tests
 				Button(name, panel, "SubCategoryClicked");
 			foreach (string name in new[] { "Static", "Flash" })
 				Button(name, panel, "SelectionClicked");
+			Button("win", choice, "ChoiceClicked", codes.EndCategory);
+			Set(codes, "categoryFiveNormal", "end");
 			Host.Frame();
 			return panel;
 		}
@@ -337,6 +339,44 @@ namespace Tordatia.Tests
 			Assert.Equal("left(Clone)", swapped.name);
 			Assert.Equal("left", swapped.GetComponent<CodeName>().code_name);
 			Assert.Equal("LEFT", swapped.GetComponentInChildren<UILabel>().text);
+
+			// the left arrow from speed goes back to the end category, and its button shows the end sprite
+			Click(GameObject.Find("left_bg"));
+			Click(GameObject.Find("left_bg"));
+			Assert.True(GameObject.Find("EndCategory").activeSelf);
+			Assert.Equal("end", GameObject.Find("Category").GetComponent<UIButton>().normalSprite);
+
+			// a pinch turns the held code, finger 0 lifted before: fingers 1 and 2 are the touches 0 and 1
+			GameObject held = ChoicePanelController.CreateChoice(new Vector3(0, 2.5f, 0), Quaternion.identity, "left", false);
+			Vector2 a = cam.WorldToScreenPoint(held.transform.position);
+			Host.SetMouse(a, true);
+			Host.SetTouches(new Touch { fingerId = 1, position = a });
+			Host.Frame();
+			foreach (Vector2 b in new[] { new Vector2(a.x + 100, a.y), new Vector2(a.x, a.y + 100) })
+			{
+				Host.SetTouches(new Touch { fingerId = 1, position = a }, new Touch { fingerId = 2, position = b });
+				Host.Frame();
+			}
+			Assert.Equal(90f, held.transform.eulerAngles.z, 1);
+		}
+
+		[Fact]
+		public void Job22_CodesOnCanvas_FlashColoursEmptyOrSetAnewWhileCycling()
+		{
+			Scene();
+			UpdateColor blank = Make("Blank", null, typeof(UISprite), typeof(UpdateColor)).GetComponent<UpdateColor>();
+			Set(blank, "colors", new List<Color>());
+			Host.Frames(3);
+			Assert.Equal(Color.white, blank.GetComponent<UISprite>().color);
+			// given fewer colours while it cycles, it stops, and starts again on them
+			blank.SetColors("RMKC");
+			blank.execute();
+			Host.Frames(2, 0.034f);
+			blank.SetColors("KW");
+			Host.Frames(2, 0.034f);
+			blank.execute();
+			Host.Frame(0.034f);
+			Assert.Equal(Color.white, blank.GetComponent<UISprite>().color);
 		}
 
 		[Fact]

@@ -17,6 +17,16 @@ namespace Tordatia.Tests
 			return button;
 		}
 
+		// a double click as NGUI sends it: two clicks 0.2 s apart, the second with OnDoubleClick; then the wait ends
+		static void DoubleClick(GameObject go)
+		{
+			Click(go);
+			Host.Frames(12);
+			Click(go);
+			go.SendMessage("OnDoubleClick");
+			Host.Frames(30);
+		}
+
 		static string Warning()
 		{
 			GameObject description = GameObject.Find("Description");
@@ -141,17 +151,31 @@ namespace Tordatia.Tests
 
 			// a click turns the start down, a double click turns it on to the left: the next segment goes left
 			Click(start);
-			Host.Frames(2);
+			Host.Frame(0.4f);
 			Assert.Equal(90f, GameObject.Find("Line").transform.localEulerAngles.z, 1);
-			Click(start);
-			start.SendMessage("OnDoubleClick");
-			Host.Frames(2);
+			DoubleClick(start);
+			Assert.Equal(225f, start.transform.eulerAngles.z, 1);
 			Assert.Equal(0f, GameObject.Find("Line").transform.localEulerAngles.z, 1);
 			Click(place);
 			GameObject left = DrawSelection.SegmentList.Single();
 			Assert.Equal("left_-140", left.name);
 			Assert.Equal(new Vector3(-140, 0, 0), left.transform.localPosition);
 			Assert.Equal(180f, left.transform.localEulerAngles.z, 1);
+
+			// cleared, three double clicks turn the start on to up (180, 135, 90)
+			Click(edit[2]);
+			Host.Frame();
+			for (int i = 0; i < 3; i++)
+				DoubleClick(start);
+			Assert.Equal(90f, GameObject.Find("Line").transform.localEulerAngles.z, 1);
+
+			// Back leaves the scene; on return the track holds none of the destroyed segments
+			Click(place);
+			Click(Button("Back", track, track, "ButtonClicked"));
+			Host.Frame();
+			Make("Track", null, typeof(DrawSelection));
+			Host.Frame();
+			Assert.Empty(DrawSelection.SegmentList);
 		}
 
 		[Fact]

@@ -127,8 +127,8 @@ namespace Draw
         // If there hasn't been a touch in the last frame and there's no previous saved touch ID
         if (UnityEngine.Input.touchCount == 0 && touchID != -1)
         {
-          ResetAllVarOnTouchEnd();
           this.OnTouchEnd(currMousePos, duration, touchType);
+          ResetAllVarOnTouchEnd();
         }
 
         // if there is
@@ -268,8 +268,8 @@ namespace Draw
         {
           if (this.touchStarted == true || this.touchIsMoving == true)
           {
-            this.ResetAllVarOnTouchEnd();
             this.OnTouchEnd(currMousePos, this.duration, touchType);
+            this.ResetAllVarOnTouchEnd();
           }
         }
 

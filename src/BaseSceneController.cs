@@ -63,7 +63,7 @@ public abstract class BaseSceneController : MonoBehaviour
 
 	private GameObject GetFrontPanel()
 	{
-		float MAX_DEPTH = -1000;
+		float maxDepth = -1000;
 		GameObject frontPanel = null;
 
 		foreach (var panel in panelList)
@@ -72,9 +72,9 @@ public abstract class BaseSceneController : MonoBehaviour
 			{
 				UIPanel uiPanel = panel.GetComponent<UIPanel>();
 
-				if (uiPanel && uiPanel.depth >= MAX_DEPTH)
+				if (uiPanel && uiPanel.depth >= maxDepth)
 				{
-					MAX_DEPTH = uiPanel.depth;
+					maxDepth = uiPanel.depth;
 
 					frontPanel = panel;
 				}

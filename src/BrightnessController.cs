@@ -4,7 +4,7 @@ public class BrightnessController : MonoBehaviour
 {
     private static AndroidJavaObject activity = null;
     private static AndroidJavaObject window = null;
-    private static AndroidJavaObject class_ = null;
+    private static AndroidJavaObject brightnessPlugin = null;
 
     public static void Initialize()
     {
@@ -12,16 +12,16 @@ public class BrightnessController : MonoBehaviour
         activity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         window = activity.Call<AndroidJavaObject>("getWindow");
 
-        class_ = new AndroidJavaObject("com.lanvilix.brightnesscontroller.BrightnessController");
+        brightnessPlugin = new AndroidJavaObject("com.lanvilix.brightnesscontroller.BrightnessController");
     }
 
     public static float GetBrightness()
     {
-        return class_.CallStatic<float>("GetBrightness", activity);
+        return brightnessPlugin.CallStatic<float>("GetBrightness", activity);
     }
 
     public static void SetBrightness(float value)
     {
-        activity.Call("runOnUiThread", new AndroidJavaRunnable(() => class_.CallStatic("SetBrightness", activity, window, value)));
+        activity.Call("runOnUiThread", new AndroidJavaRunnable(() => brightnessPlugin.CallStatic("SetBrightness", activity, window, value)));
     }
 }

@@ -4,11 +4,11 @@ using System.IO;
 public class CalculateCRC
 {
     // definitions
-    public static uint kCRCSeed = 0xFFFFFFFF;						// Initial value of the crc, i.e. the sate of crc for an empty file
+    public static uint kCRCSeed = 0xFFFFFFFF;						// Initial value of the crc, i.e. the state of crc for an empty file
     private static uint kCRCIEEEGeneratorPolynomial = (0xEDB88320);	// Generating polynomial of the IEEE crc algorithm
     private uint[] crcTable;										// Lookup table for updating the crc value for an incoming byte
 
-    // cosntants
+    // constants
     private const uint kNumBlockBufferSize = 512;							// Read this many blocks into a memory buffer
 
     // public methods
@@ -21,7 +21,7 @@ public class CalculateCRC
         crcTable = new uint[256];
         for (uint i = 0; i < 256; i++)
         {
-            uint crcIndex = (uint)i;
+            uint crcIndex = i;
             for (uint j = 0; j < 8; j++)
             {
                 if ((crcIndex & 1) == 1)
@@ -71,23 +71,23 @@ public class CalculateCRC
             {
                 break;
             }
-            uint numFiles = kNumBlockBufferSize;
-            uint lastFileByteSize = 0;
+            uint numBufferBlocks = kNumBlockBufferSize;
+            uint lastBlockByteSize = 0;
             if (bytesRead < bufferSize)
             {
-                numFiles = (uint)(bytesRead + blockSize - 1) / blockSize;
-                lastFileByteSize = (uint)bytesRead - (numFiles - 1) * blockSize;
+                numBufferBlocks = (uint)(bytesRead + blockSize - 1) / blockSize;
+                lastBlockByteSize = (uint)bytesRead - (numBufferBlocks - 1) * blockSize;
             }
-            for (uint fileIndex = 0; fileIndex < numFiles; fileIndex++)
+            for (uint blockIndex = 0; blockIndex < numBufferBlocks; blockIndex++)
             {
-                if (lastFileByteSize > 0 && fileIndex == numFiles - 1)
+                if (lastBlockByteSize > 0 && blockIndex == numBufferBlocks - 1)
                 {
-                    byte[] lastBlock = new byte[lastFileByteSize];
-                    System.Buffer.BlockCopy(data, (int)(fileIndex * blockSize), lastBlock, 0, (int)lastFileByteSize);
+                    byte[] lastBlock = new byte[lastBlockByteSize];
+                    System.Buffer.BlockCopy(data, (int)(blockIndex * blockSize), lastBlock, 0, (int)lastBlockByteSize);
                     BlockCRCs[total_block++] = crc = updateCRC(crc, lastBlock, 0, lastBlock.Length);
                     break;
                 }
-                System.Buffer.BlockCopy(data, (int)(fileIndex * blockSize), temp, 0, (int)blockSize);
+                System.Buffer.BlockCopy(data, (int)(blockIndex * blockSize), temp, 0, (int)blockSize);
                 BlockCRCs[total_block++] = crc = updateCRC(crc, temp, 0, temp.Length);
             }
         }
@@ -98,7 +98,7 @@ public class CalculateCRC
     {
         for (int i = 0; i < length; i++)
         {
-            crc = (uint)(this.crcTable[(crc ^ buffer[offset + i]) & 0xFF]) ^ (crc >> 8);
+            crc = this.crcTable[(crc ^ buffer[offset + i]) & 0xFF] ^ (crc >> 8);
         }
         return crc;
     }

@@ -162,7 +162,7 @@ public class Faq: MonoBehaviour {
 		cell.gameObject.transform.Find ("left").gameObject.GetComponentInChildren<UILabel> ().MakePixelPerfect();
 		cell.gameObject.transform.Find ("right").gameObject.GetComponentInChildren<UIButtonMessage> ().target = gameObject;
 		cell.gameObject.transform.Find ("right").gameObject.GetComponentInChildren<UIButtonMessage> ().functionName = "ExpandFaq";
-		startingY = startingY -= 140;
+		startingY -= 140;
 	}
 
 	void ResetToFaq() {
@@ -206,7 +206,7 @@ public class Faq: MonoBehaviour {
 	void ExpandFaq(GameObject clickedObj) {
 		ResetAllFaqsState ();
 		clickedObj.gameObject.GetComponent<UIButton> ().normalSprite = clickedObj.gameObject.GetComponent<UIButton> ().pressedSprite;
-		clickedObj.gameObject.transform.parent.parent.gameObject.transform.Find ("left").GetComponentInChildren<UILabel> ().color = new Color(0, 1, 0, 1);
+		clickedObj.gameObject.transform.parent.parent.gameObject.transform.Find ("left").GetComponentInChildren<UILabel> ().color = Color.green;
 	}
 
 	void ResetAllFaqsState() {
@@ -214,7 +214,7 @@ public class Faq: MonoBehaviour {
 		
 		foreach(GameObject g in faqs) {
 			g.gameObject.transform.Find ("right").GetComponentInChildren<UIButton> ().normalSprite = g.gameObject.transform.Find ("right").GetComponentInChildren<UIButton> ().disabledSprite;
-			g.gameObject.transform.Find ("left").GetComponentInChildren<UILabel> ().color = new Color(0, 0, 0, 1);
+			g.gameObject.transform.Find ("left").GetComponentInChildren<UILabel> ().color = Color.black;
 		}
 	}
 

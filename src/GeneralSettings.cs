@@ -8,7 +8,7 @@ public class GeneralSettings
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("IsKeepGameScreenAwake" ,0) == 1 ? true : false;
+			return PlayerPrefs.GetInt("IsKeepGameScreenAwake" ,0) == 1;
 		}
 		
 		set
@@ -21,7 +21,7 @@ public class GeneralSettings
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("IsBackgroundSoundEnabled" ,0) == 1 ? true : false;
+			return PlayerPrefs.GetInt("IsBackgroundSoundEnabled" ,0) == 1;
 		}
 		
 		set
@@ -34,7 +34,7 @@ public class GeneralSettings
 	{
 		get
 		{
-			return PlayerPrefs.GetInt("IsButtonSoundEnabled" ,0) == 1 ? true : false;
+			return PlayerPrefs.GetInt("IsButtonSoundEnabled" ,0) == 1;
 		}
 		
 		set

@@ -25,12 +25,12 @@ public class HomeController : MonoBehaviour
 
         SoundSettingsController[] audioPlayers = FindObjectsOfType(typeof(SoundSettingsController)) as SoundSettingsController[];
 
-        bool firstPlayerSet = true;
+        bool isFirstPlayer = true;
         foreach (SoundSettingsController item in audioPlayers)
         {
-            if (firstPlayerSet)
+            if (isFirstPlayer)
             {
-                firstPlayerSet = false;
+                isFirstPlayer = false;
             }
             else
             {

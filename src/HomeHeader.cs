@@ -38,13 +38,13 @@ public class HomeHeader : MonoBehaviour
 
         if (clickedObject.gameObject.name == "Setting")
         {
-            InstentiateHeaderItem(clickedObject.gameObject.name);
+            InstantiateHeaderItem(clickedObject.gameObject.name);
             return;
         }
 
     }
     
-    private void InstentiateHeaderItem(string name)
+    private void InstantiateHeaderItem(string name)
     {
         LastClickedItem = name;
         Home.SetActive(false);

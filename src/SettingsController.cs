@@ -19,7 +19,7 @@ public class SettingsController : MonoBehaviour
 	
 	string normalSprite = "path-scoreled@2x";
 	string glowingSprite = "path-scoreled-on@2x";
-	Color unslectedColor = new Color(1,1,1,0.3f);
+	Color unselectedColor = new Color(1,1,1,0.3f);
 	
 	#endregion
 	
@@ -41,16 +41,13 @@ public class SettingsController : MonoBehaviour
 	{
 		#region UpdateButtonSprite
 		
-		GameObject keepGameScreenAwake = null;
-		keepGameScreenAwake = GameObject.Find ("ButtonKeepGameScreenAwake").transform.Find ("Background").gameObject;
+		GameObject keepGameScreenAwake = GameObject.Find ("ButtonKeepGameScreenAwake").transform.Find ("Background").gameObject;
 		keepGameScreenAwake.GetComponent<UISprite> ().spriteName = GeneralSettings.KeepGameScreenAwake ? glowingSprite : normalSprite ;
 		
-		GameObject backgtroundSound = null;
-		backgtroundSound = GameObject.Find ("ButtonBackgroundSound").transform.Find ("Background").gameObject;
-		backgtroundSound.GetComponent<UISprite> ().spriteName = GeneralSettings.BackgroundSoundEnabled ? glowingSprite : normalSprite ;
+		GameObject backgroundSound = GameObject.Find ("ButtonBackgroundSound").transform.Find ("Background").gameObject;
+		backgroundSound.GetComponent<UISprite> ().spriteName = GeneralSettings.BackgroundSoundEnabled ? glowingSprite : normalSprite ;
 		
-		GameObject buttonSound = null;
-		buttonSound = GameObject.Find ("ButtonSound").transform.Find ("Background").gameObject;
+		GameObject buttonSound = GameObject.Find ("ButtonSound").transform.Find ("Background").gameObject;
 		buttonSound.GetComponent<UISprite> ().spriteName = GeneralSettings.ButtonSoundEnabled ? glowingSprite : normalSprite; 
 		
 		#endregion
@@ -58,7 +55,7 @@ public class SettingsController : MonoBehaviour
 	
 	#endregion
 	
-	#region CallBackMeathods
+	#region CallBackMethods
 	
 	void OnGeneralSettingsButton(GameObject clickedBtn)
 	{
@@ -101,7 +98,7 @@ public class SettingsController : MonoBehaviour
 		{
 			Transform buttonTrans = groupParent.GetChild(i);
 			
-			buttonTrans.Find("Background").GetComponent<UIWidget>().color = unslectedColor ;
+			buttonTrans.Find("Background").GetComponent<UIWidget>().color = unselectedColor ;
 		}
 	}
 	#endregion

@@ -120,12 +120,12 @@ public class SettingsMenu : MonoBehaviour
     {
         if (soundToggle.value == true)
         {
-            soundFx.text = "[739325]SOUND FX";
+            soundFx.text = Constants.SOUND_FX_ENABLED;
             GeneralSettings.ButtonSoundEnabled = true;
         }
         else
         {
-            soundFx.text = "[708189]SOUND FX";
+            soundFx.text = Constants.SOUND_FX_DISABLED;
             GeneralSettings.ButtonSoundEnabled = false;
         }
     }
@@ -134,12 +134,12 @@ public class SettingsMenu : MonoBehaviour
     {
         if (musicToggle.value == true)
         {
-            music.text = "[739325]MUSIC";
+            music.text = Constants.MUSIC_ENABLED;
             GeneralSettings.BackgroundSoundEnabled = true;
         }
         else
         {
-            music.text = "[708189]MUSIC";
+            music.text = Constants.MUSIC_DISABLED;
             GeneralSettings.BackgroundSoundEnabled = false;
         }
     }
@@ -147,12 +147,12 @@ public class SettingsMenu : MonoBehaviour
     {
         if (kaToggle.value == true)
         {
-            keepAwake.text = "[739325]KEEP TABLET AWAKE";
+            keepAwake.text = Constants.WAKEUP_ENABLED;
             GeneralSettings.KeepGameScreenAwake = true;
         }
         else
         {
-            keepAwake.text = "[708189]KEEP TABLET AWAKE";
+            keepAwake.text = Constants.WAKEUP_DISABLED;
             GeneralSettings.KeepGameScreenAwake = false;
         }
     }

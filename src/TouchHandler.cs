@@ -23,7 +23,7 @@ public abstract class TouchHandler : MonoBehaviour
 	#endregion
 
 
-	#region Local variabels
+	#region Local variables
 
 	private bool touchStarted = false;
 	private bool touchIsMoving = false;
@@ -73,7 +73,7 @@ public abstract class TouchHandler : MonoBehaviour
 
 	#region Abstract touch methods
 
-	protected abstract void OnTouchStart(Vector3 tapPositon, ScreenTouchType touchType);
+	protected abstract void OnTouchStart(Vector3 tapPosition, ScreenTouchType touchType);
 
 	protected abstract void OnTouchMoved(Vector3 tapPosition, Vector3 deltaMove, float duration, ScreenTouchType touchType);
 

@@ -324,7 +324,7 @@ namespace Draw
       touchIDB = -1;
     }
 
-    protected abstract void OnTouchStart(UnityEngine.Vector2 tapPositon, ScreenTouchType touchType);
+    protected abstract void OnTouchStart(UnityEngine.Vector2 tapPosition, ScreenTouchType touchType);
 
     protected abstract void OnTouchMoved(UnityEngine.Vector2 tapPosition, UnityEngine.Vector2 deltaMove,
                                             float duration, ScreenTouchType touchType);

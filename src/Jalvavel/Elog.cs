@@ -28,7 +28,7 @@ namespace Jalvavel
 			Spam
 		}
 
-		public static Elog<T>.Levels Level
+		public static Levels Level
 		{
 			get
 			{
@@ -45,7 +45,7 @@ namespace Jalvavel
 					{
 						try
 						{
-							level = (Elog<T>.Levels)Enum.Parse(typeof(Elog<T>.Levels), logLevelString, true);
+							level = (Levels)Enum.Parse(typeof(Levels), logLevelString, true);
 						}
 						catch
 						{
@@ -147,27 +147,27 @@ namespace Jalvavel
 			ElogHub.SubmitMessage(typeof(T), ToHubLevel(msgLevel), Convert.ToString(msg));
 		}
 
-		private static ElogHub.Levels ToHubLevel(Elog<T>.Levels level)
+		private static ElogHub.Levels ToHubLevel(Levels level)
 		{
 			switch (level)
 			{
-			case Elog<T>.Levels.Off:
+			case Levels.Off:
 				{
 					return ElogHub.Levels.Off;
 				}
-			case Elog<T>.Levels.Error:
+			case Levels.Error:
 				{
 					return ElogHub.Levels.Error;
 				}
-			case Elog<T>.Levels.Warning:
+			case Levels.Warning:
 				{
 					return ElogHub.Levels.Warning;
 				}
-			case Elog<T>.Levels.Info:
+			case Levels.Info:
 				{
 					return ElogHub.Levels.Info;
 				}
-			case Elog<T>.Levels.Spam:
+			case Levels.Spam:
 				{
 					return ElogHub.Levels.Spam;
 				}
@@ -176,7 +176,7 @@ namespace Jalvavel
 			return ElogHub.Levels.Error;
 		}
 
-		private static Elog<T>.Levels level;
+		private static Levels level;
 		private static string prepend;
 
 		#region Configuration

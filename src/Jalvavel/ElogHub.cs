@@ -17,11 +17,11 @@ namespace Jalvavel
 			Spam
 		}
 
-		public static void SubmitMessage(Type type, ElogHub.Levels level, string message)
+		public static void SubmitMessage(Type type, Levels level, string message)
 		{
 			OnMessageEvents(type, level, message);
 		}
 
-		private static event Action<Type, ElogHub.Levels, string> OnMessageEvents = delegate { };
+		private static event Action<Type, Levels, string> OnMessageEvents = delegate { };
 	}
 }

@@ -156,7 +156,7 @@ using System.Collections.Generic;
 		    
 			//vertexBuffer[v+4] is now used for the first cap vertex
 			index += 6;
-			v += 4;
+			v += vertsPerSegment;
 		    
 			// Now the caps
 			for (int i = 0; i < CAP_VERTS-1; ++i) {

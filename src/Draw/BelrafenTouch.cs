@@ -194,7 +194,7 @@ namespace Draw
 
 		public void PreviousChallenge(GameObject obj) {
 			// second level is actually 1, since we have a second copy...
-			if(challengeNum > 0 && challengeNum > 1) {
+			if(challengeNum > 1) {
 				challengeNum--;
 				Debug.Log("previous");
 				needsReset = true;
@@ -475,19 +475,19 @@ namespace Draw
 
 		bool ExtendTouch(Vector2 tapPosition, bool isEnd)
 		{
-			float radius = TouchConnectDistance * TouchConnectDistance * 3.0f * 3.0f;
-			float radiusSq = 2f * radius;
-			Vector2 touchVector = tapPosition;
+			float connectDistanceSq = TouchConnectDistance * TouchConnectDistance * 3.0f * 3.0f;
+			float closestDistanceSq = 2f * connectDistanceSq;
+			Vector2 closestPoint = tapPosition;
 			bool pointFound = false;
 			bool isStart = false;
 			foreach(Vector2 point in StartingTouches)
 			{
 				Vector2 difference = tapPosition - point;
 				float lengthSq = difference.x * difference.x + difference.y * difference.y;
-				if(lengthSq < radius && lengthSq < radiusSq)
+				if(lengthSq < connectDistanceSq && lengthSq < closestDistanceSq)
 				{
-					touchVector = point;
-					radiusSq = lengthSq;
+					closestPoint = point;
+					closestDistanceSq = lengthSq;
 					pointFound = true;
 					isStart = true;
 				}
@@ -497,10 +497,10 @@ namespace Draw
 			{
 				Vector2 difference = tapPosition - point;
 				float lengthSq = difference.x * difference.x + difference.y * difference.y;
-				if(lengthSq < radius && lengthSq < radiusSq)
+				if(lengthSq < connectDistanceSq && lengthSq < closestDistanceSq)
 				{
-					touchVector = point;
-					radiusSq = lengthSq;
+					closestPoint = point;
+					closestDistanceSq = lengthSq;
 					pointFound = true;
 					isStart = false;
 				}
@@ -510,22 +510,22 @@ namespace Draw
 			{
 				if(isStart)
 				{
-					StartingTouches.Remove(touchVector);
+					StartingTouches.Remove(closestPoint);
 				}
 				else
 				{
-					EndingTouches.Remove(touchVector);
+					EndingTouches.Remove(closestPoint);
 				}
 
 				hasTouchExtended = true;
 				if(isEnd)
 				{				
 					DrawSpot(tapPosition, false);
-					OnDraw(touchVector, true, true);
+					OnDraw(closestPoint, true, true);
 				}
 				else
 				{
-					OnDraw(touchVector, true);
+					OnDraw(closestPoint, true);
 				}
 			}
 
@@ -1165,7 +1165,7 @@ namespace Draw
 		void OnDraw(Vector2 tapPosition, bool ignoreDistance, bool isTouchEnd = false)
 		{
 			minimumTracking = 0.001f;
-			bool havePoint = points.Count > 0 ? true : false;
+			bool havePoint = points.Count > 0;
 			Vector3 lastPoint = havePoint ? points[points.Count - 1] : new Vector3();
 			if(!havePoint || System.Math.Sqrt((tapPosition.x - lastPoint.x)*(tapPosition.x - lastPoint.x) + (tapPosition.y - lastPoint.y)*(tapPosition.y - lastPoint.y)) > minimumTracking || ignoreDistance == true)
 			{

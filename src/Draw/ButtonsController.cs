@@ -1,5 +1,4 @@
 using UnityEngine;
-using Draw;
 
 namespace Draw
 {
@@ -29,42 +28,42 @@ namespace Draw
 
     void CornerButtonClicked(GameObject clickedObject)
     {
-      if (((GameObject)clickedObject.gameObject).name == "Black")
+      if (clickedObject.gameObject.name == "Black")
       {
         IsErase = false;
 
         this.ChangeColor(black);
         this.ChangeButtonState(clickedObject);
       }
-      else if (((GameObject)clickedObject.gameObject).name == "Blue")
+      else if (clickedObject.gameObject.name == "Blue")
       {
         IsErase = false;
         this.ChangeColor(blue);
         this.ChangeButtonState(clickedObject);
       }
-      else if (((GameObject)clickedObject.gameObject).name == "Green")
+      else if (clickedObject.gameObject.name == "Green")
       {
         IsErase = false;
         this.ChangeColor(green);
         this.ChangeButtonState(clickedObject);
       }
-      else if (((GameObject)clickedObject.gameObject).name == "Red")
+      else if (clickedObject.gameObject.name == "Red")
       {
         IsErase = false;
         this.ChangeColor(red);
         this.ChangeButtonState(clickedObject);
       }
-      else if (((GameObject)clickedObject.gameObject).name == "Erase")
+      else if (clickedObject.gameObject.name == "Erase")
       {
         IsErase = true;
-        this.ChangeColor(new UnityEngine.Color(1, 1, 1, 1));
+        this.ChangeColor(Color.white);
         this.ChangeButtonState(clickedObject);
       }
-      if (((GameObject)clickedObject.gameObject).name == "Clear")
+      if (clickedObject.gameObject.name == "Clear")
       {
         PopupMgr.ShowPopup("Clear", "Are you sure?", PopupMgr.Style.confirmation, null, Clear, null);
       }
-      else if (((GameObject)clickedObject.gameObject).name == "Extend")
+      else if (clickedObject.gameObject.name == "Extend")
       {
         if (IsExtended == false)
         {
@@ -112,13 +111,12 @@ namespace Draw
     public static void ShowExtendCircles(Vector3 startingPosition)
     {
 
-      GameObject instantiate;
-      instantiate = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("DotterCircle"));
-      instantiate.gameObject.GetComponent<UIWidget>().depth = 0;
-      instantiate.gameObject.transform.parent = GameObject.Find("CellsPanel").gameObject.transform;
-      instantiate.gameObject.transform.position = startingPosition;
-      instantiate.gameObject.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-      instantiate.gameObject.tag = "Circle";
+      GameObject circle = GameObject.Instantiate(Resources.Load<GameObject>("DotterCircle"));
+      circle.gameObject.GetComponent<UIWidget>().depth = 0;
+      circle.gameObject.transform.parent = GameObject.Find("CellsPanel").gameObject.transform;
+      circle.gameObject.transform.position = startingPosition;
+      circle.gameObject.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+      circle.gameObject.tag = "Circle";
     }
 
     public static void DeleteAllCircles()
@@ -137,13 +135,13 @@ namespace Draw
 
       foreach (GameObject i in labelsToActivateObjects)
       {
-        if (((GameObject)i.gameObject).name == "circle" || ((GameObject)i.gameObject).name == "cross")
+        if (i.gameObject.name == "circle" || i.gameObject.name == "cross")
         {
-          ((GameObject)i.gameObject).GetComponent<UISprite>().enabled = true;
+          i.gameObject.GetComponent<UISprite>().enabled = true;
 
-          if (((GameObject)i.gameObject).name == "cross")
+          if (i.gameObject.name == "cross")
           {
-            ((GameObject)i.gameObject).GetComponent<BoxCollider>().enabled = true;
+            i.gameObject.GetComponent<BoxCollider>().enabled = true;
           }
         }
       }

@@ -19,8 +19,7 @@ namespace Draw{
 
 		private void HideRelevantChoiceImages()
 		{
-			GameObject[] gameObjects;
-			gameObjects = GameObject.FindGameObjectsWithTag("Choice");
+			GameObject[] gameObjects = GameObject.FindGameObjectsWithTag("Choice");
 			for(int i = 0; i < gameObjects.Length; i++) {
 				if(gameObjects[i].gameObject.name == "circle" || gameObjects[i].gameObject.name == "cross") {
 					gameObjects[i].gameObject.GetComponent<UISprite>().enabled = false;

@@ -61,8 +61,8 @@ namespace Draw{
 
 		private void SubCategoryClicked(GameObject clickedCategory)
 		{
-			string previousCategory = GetCurrentCategory(clickedCategory.gameObject.name);
-			if(previousCategory == CurrentCategoryName) {
+			string newCategory = GetNewCategory(clickedCategory.gameObject.name);
+			if(newCategory == CurrentCategoryName) {
 				return;
 			}
 			ChoicePanelController.PreviousPressedButton.gameObject.GetComponent<UIButton>().normalSprite = 
@@ -73,7 +73,7 @@ namespace Draw{
 			TimerCategory.GetComponent<UIScrollView>().ResetPosition();
 			MovesCategory.GetComponent<UIScrollView>().ResetPosition();
 			EndCategory.GetComponent<UIScrollView>().ResetPosition();
-			if(previousCategory == "speedcat") {
+			if(newCategory == "speedcat") {
 				current_tab = 1;
 				CurrentCategoryName = "speedcat";
 				SpeedCategory.SetActive(true);
@@ -86,7 +86,7 @@ namespace Draw{
 				GameObject.Find("slow").gameObject.GetComponent<UIButton>().normalSprite = 
 					GameObject.Find("slow").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
-			else if(previousCategory == "directioncat") {
+			else if(newCategory == "directioncat") {
 				current_tab = 2;
 				CurrentCategoryName = "directioncat";
 				DirectionCategory.SetActive(true);
@@ -99,7 +99,7 @@ namespace Draw{
 				GameObject.Find("left").gameObject.GetComponent<UIButton>().normalSprite = 
 					GameObject.Find("left").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
-			else if(previousCategory == "timercat") {
+			else if(newCategory == "timercat") {
 				current_tab = 3;
 				CurrentCategoryName = "timercat";
 				TimerCategory.SetActive(true);
@@ -112,7 +112,7 @@ namespace Draw{
 				GameObject.Find("pause").gameObject.GetComponent<UIButton>().normalSprite = 
 					GameObject.Find("pause").gameObject.GetComponent<UIButton>().pressedSprite;
 			}
-			else if(previousCategory == "movescat") {
+			else if(newCategory == "movescat") {
 				current_tab = 4;
 				CurrentCategoryName = "movescat";
 				MovesCategory.SetActive(true);
@@ -126,7 +126,7 @@ namespace Draw{
 					GameObject.Find("spin").gameObject.GetComponent<UIButton>().pressedSprite;
 
 			}
-			else if(previousCategory == "endcat") {
+			else if(newCategory == "endcat") {
 				current_tab = 5;
 				CurrentCategoryName = "endcat";
 				EndCategory.SetActive(true);
@@ -173,7 +173,7 @@ namespace Draw{
 			EndCategory.GetComponent<UIScrollView>().ResetPosition();
 		}
 
-		private string GetCurrentCategory(string name)
+		private string GetNewCategory(string name)
 		{
 			if(name == "left_bg") {
 				if(CurrentCategoryName == "speedcat") {

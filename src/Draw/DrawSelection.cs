@@ -41,12 +41,12 @@ namespace Draw {
             }
         }
 
-        void SelectionClicked(GameObject clickedObejct) {
-            if (selectedSegment != null && selectedSegment.gameObject.name == clickedObejct.gameObject.name) {
+        void SelectionClicked(GameObject clickedObject) {
+            if (selectedSegment != null && selectedSegment.gameObject.name == clickedObject.gameObject.name) {
                 return;
             }
 
-            var alpha = clickedObejct.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.a;
+            var alpha = clickedObject.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.a;
 
             if (alpha == 255) {
                 alpha = 0;
@@ -55,22 +55,22 @@ namespace Draw {
             }
 
             Color color = new Color(
-                clickedObejct.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.r, 
-                clickedObejct.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.g, 
-                clickedObejct.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.b, 
+                clickedObject.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.r, 
+                clickedObject.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.g, 
+                clickedObject.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color.b, 
                 alpha
             );
 
-            clickedObejct.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color = color;
+            clickedObject.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color = color;
             if (selectedSegment != null) {
                 color.a = 0;
                 selectedSegment.gameObject.transform.Find("Highlited").GetComponent<UISprite>().color = color;
             }
-            selectedSegment = clickedObejct.gameObject;
+            selectedSegment = clickedObject.gameObject;
         }
 
-        void PlaceClicked(GameObject clickedObejct) {
-            if (clickedObejct.gameObject.name == "Place") {
+        void PlaceClicked(GameObject clickedObject) {
+            if (clickedObject.gameObject.name == "Place") {
                 if (selectedSegment == null) {
                     ShowWarningPanel("Please select a segment first");
                     return;

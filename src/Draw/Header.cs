@@ -94,7 +94,7 @@ namespace Draw {
                 case "DrawPlayground-Alt":
                     break;
                 default:
-                    EnableDisbleHeaderButton("Home");
+                    EnableDisableHeaderButton("Home");
                     break;
             }
             if (outcomeButtonSource)
@@ -317,7 +317,7 @@ namespace Draw {
 
             if (closelabel && clickedObject.name != "Home")
             {
-                EnableDisbleHeaderButton(nextPanel == null ? "Home" : nextPanel.gameObject.name);
+                EnableDisableHeaderButton(nextPanel == null ? "Home" : nextPanel.gameObject.name);
             }
 
         }
@@ -326,7 +326,7 @@ namespace Draw {
         {
             SwitchPanel("TuneUp", false);
             LoadLabel("TuneUp");
-            EnableDisbleHeaderButton("Setting");
+            EnableDisableHeaderButton("Setting");
         }
 
         void LoadLabel(string name)
@@ -356,7 +356,7 @@ namespace Draw {
             return true;
         }
 
-        void EnableDisbleHeaderButton(string name)
+        void EnableDisableHeaderButton(string name)
         {
             if (name != "Challenge" && name != "FreeStyle")
             {

@@ -83,14 +83,14 @@ namespace Draw
         if (hits.Length > 0)
         {
 
-          UnityEngine.GameObject[] obj_to_delete = new UnityEngine.GameObject[hits.Length];
+          UnityEngine.GameObject[] hitObjects = new UnityEngine.GameObject[hits.Length];
           touchColliderPointsArr = new UnityEngine.Vector3[hits.Length];
           for (int i = 0; i < hits.Length; i++)
           {
-            obj_to_delete[i] = hits[i].transform.gameObject;
+            hitObjects[i] = hits[i].transform.gameObject;
             touchColliderPointsArr[i] = hits[i].point;
           }
-          return obj_to_delete;
+          return hitObjects;
         }
       }
       return null;
@@ -134,9 +134,9 @@ namespace Draw
         // if there is
         if (touchID != -1)
         {
-          UnityEngine.Vector2 currentTouch = TouchPosition(touchID, this.cam.WorldToScreenPoint(currMousePos));
+          UnityEngine.Vector2 touchScreenPos = TouchPosition(touchID, this.cam.WorldToScreenPoint(currMousePos));
 
-          currMousePos = (UnityEngine.Vector2)this.cam.ScreenToWorldPoint(currentTouch);
+          currMousePos = (UnityEngine.Vector2)this.cam.ScreenToWorldPoint(touchScreenPos);
         }
 
         this.duration = UnityEngine.Time.time - this.touchStartTime;

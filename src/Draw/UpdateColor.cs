@@ -39,29 +39,29 @@ namespace Draw{
 			colors.Clear();
 			current = 0;
 			for (int i = 0; i < input.Length; i++) {
-				char j = input[i];
-				if (j == 'C') {
+				char letter = input[i];
+				if (letter == 'C') {
 					colors.Add(Color.cyan);
 				}
-				if(j == 'M') {
+				if(letter == 'M') {
 					colors.Add(Color.magenta);
 				}
-				if(j == 'Y') {
+				if(letter == 'Y') {
 					colors.Add(Color.yellow);
 				}
-				if(j == 'K') {
+				if(letter == 'K') {
 					colors.Add(Color.black);
 				}
-				if(j == 'R') {
+				if(letter == 'R') {
 					colors.Add(Color.red);
 				}
-				if(j == 'G') {
+				if(letter == 'G') {
 					colors.Add(Color.green);
 				}
-				if(j == 'B') {
+				if(letter == 'B') {
 					colors.Add(Color.blue);
 				}
-				if (j == 'W') {
+				if (letter == 'W') {
 					colors.Add(Color.white);
 				}
 			}

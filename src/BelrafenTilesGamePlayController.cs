@@ -515,30 +515,30 @@ public class BelrafenTilesGamePlayController : MonoBehaviour
     void SetNextTile()
 	{
 		bool twoPlayer = false;
-		AvailableTiles tile;
+		AvailableTiles pile;
 		switch(mode)
 		{
 		case current_game.easy:
-			tile = easyTiles;
+			pile = easyTiles;
 			twoPlayer = false;
 			break;
 		case current_game.hard:
-			tile = hardTiles;
+			pile = hardTiles;
 			twoPlayer = false;
 			break;
 		case current_game.two_one_belrafen:
-			tile = twoPlayerSingleTiles;
+			pile = twoPlayerSingleTiles;
 			twoPlayer = true;
 			break;
 		case current_game.two_two_belrafen:
-			tile = twoPlayerDoubleTiles;
+			pile = twoPlayerDoubleTiles;
 			twoPlayer = true;
 			break;
 		default:
 			return;
 		}
 
-		var nextTile = tile.Pop();
+		var nextTile = pile.Pop();
 		switch(nextTile)
 		{
 		case tile_type.blank:

@@ -200,10 +200,10 @@ public class Player : MonoBehaviour
     public void setBlankButtonInUseState()
     {
         UIButton btn = blankButton.GetComponent<UIButton>();
-        string nrml = btn.normalSprite;
+        string normal = btn.normalSprite;
         string pressed = btn.pressedSprite;
         btn.normalSprite = pressed;
-        btn.pressedSprite = nrml;
+        btn.pressedSprite = normal;
     }
 
     /// <summary>
@@ -348,8 +348,8 @@ public class Player : MonoBehaviour
 
     public void PlacedTile(Tile theTile)
     {
-        var inc = (lastTimeSet - timer);
-        singleScore += (int)Mathf.Ceil(50 / (1 + inc)) * theTile.numOuts();
+        var elapsed = lastTimeSet - timer;
+        singleScore += (int)Mathf.Ceil(50 / (1 + elapsed)) * theTile.numOuts();
         usedTime.GetComponent<UILabel>().text = singleScore.ToString("###");
     }
 }

@@ -184,8 +184,6 @@ namespace Luck
 			TimeMachine.SetActive(false);
 
 			doublePlayPlayers.SetActive(false);
-
-			doublePlayPlayers.SetActive(false);
 			startGameBtn.SetActive(true);
 			stopGameBtn.SetActive(false);
 
@@ -243,7 +241,7 @@ namespace Luck
 					OnVortexGamePlay();
 					break;
 				case Constants.GameTypes.Equilibrium:
-					OnEquilebriumGamePlay();
+					OnEquilibriumGamePlay();
 					break;
 				case Constants.GameTypes.TimeMachine:
 					OnTimeMachineGamePlay();
@@ -554,7 +552,7 @@ namespace Luck
 		}
 
 
-		private void OnEquilebriumGamePlay()
+		private void OnEquilibriumGamePlay()
 		{
 			Equilebrium.SetActive(true);
 
@@ -719,32 +717,29 @@ namespace Luck
 		{
 			EnableSelectedPlayers();
 			this.AssignedPlayersList.Clear();
-			int ki = Int32.Parse(key);
+			int index = Int32.Parse(key);
 			foreach (SavedGameManager.Game game in SavedGameManager.Games)
 			{
 				if (game.numSelectedPlayers == this.noofPlayersSelected)
 				{
-					if (ki > 0)
+					if (index > 0)
 					{
-						ki--;
+						index--;
 						continue;
 					}
 
-					SavedGameManager.Game game1 = game;
-					List<Player> spDesc = new List<Player>();
-					List<GameObject> newAssignedList = new List<GameObject>();
+					List<Player> players = new List<Player>();
 					List<GameObject> playerGameObjs = this.GetPlayerGameObjs();
 
-					foreach (int it in game1.players)
+					foreach (int idInt in game.players)
 					{
-						int idInt = it;
 						string idStr = idInt.ToString();
 
 						if (idInt < 0)
 						{
 							// negative indicates a pre-loaded game - gotta find the player by pre-selection 
 							// id is embedded in the pre-loaded game object
-							string pre = game1.playerPresets[Array.IndexOf(game1.players, it)];
+							string pre = game.playerPresets[Array.IndexOf(game.players, idInt)];
 							for (int l = 0; l < this.preloadedGames[this.noofPlayersSelected - 2].transform.childCount; l++)
 							{
 								GameObject preGame = this.preloadedGames[this.noofPlayersSelected - 2].transform.GetChild(l).gameObject;
@@ -755,7 +750,7 @@ namespace Luck
 										if (player.Id == idStr)
 										{
 											player.Preselect = pre;
-											spDesc.Add(player);
+											players.Add(player);
 										}
 									}
 								}
@@ -768,7 +763,7 @@ namespace Luck
 								if (player.Id == idStr)
 								{
 									player.Preselect = String.Empty;
-									spDesc.Add(player);
+									players.Add(player);
 								}
 							}
 						}
@@ -776,19 +771,18 @@ namespace Luck
 					for (int j = 0; j < playerGameObjs.Count; j++)
 					{
 						GameObject thisPlayer = playerGameObjs[j];
-						newAssignedList.Add(thisPlayer);
 
 						GameObject lbSp = thisPlayer.transform.Find("LabelSp").gameObject;
 
-						if (spDesc.Count > j)
+						if (players.Count > j)
 						{
 							lbSp.transform.GetChild(0).gameObject.SetActive(true);
-							lbSp.transform.GetChild(0).GetComponent<UILabel>().text = spDesc[j].PlayerName;
-							this.cellPlayerDict[thisPlayer] = spDesc[j];
-							this.assignedPlayersList.Add(spDesc[j]);
+							lbSp.transform.GetChild(0).GetComponent<UILabel>().text = players[j].PlayerName;
+							this.cellPlayerDict[thisPlayer] = players[j];
+							this.assignedPlayersList.Add(players[j]);
 
 
-							thisPlayer.GetComponentInChildren<ImageClip>().main = spDesc[j].Picture;
+							thisPlayer.GetComponentInChildren<ImageClip>().main = players[j].Picture;
 						}
 						else
 						{
@@ -820,7 +814,6 @@ namespace Luck
 
 			List<Player> players = new List<Player>();
 
-			List<GameObject> newAssignedList = new List<GameObject>();
 			List<GameObject> playerGameObjs = this.GetPlayerGameObjs();
 			string pre = obj.name;
 
@@ -834,7 +827,6 @@ namespace Luck
 			for (int i = 0; i < playerGameObjs.Count; i++)
 			{
 				GameObject thisPlayer = playerGameObjs[i];
-				newAssignedList.Add(thisPlayer);
 
 				GameObject lbSp = thisPlayer.transform.Find("LabelSp").gameObject;
 
@@ -870,22 +862,22 @@ namespace Luck
 			{
 				GameObject preGameObj = preloadedGames[noofPlayersSelected - 2].transform.GetChild(i).gameObject;
 
-				GameObject fk = Instantiate(referenceCell);
-				fk.SetActive(true);
+				GameObject cell = Instantiate(referenceCell);
+				cell.SetActive(true);
 
-				fk.transform.parent = loadGametable.transform;
-				fk.transform.localScale = new Vector3(1f, 1f, 1f);
+				cell.transform.parent = loadGametable.transform;
+				cell.transform.localScale = new Vector3(1f, 1f, 1f);
 
-				fk.transform.localPosition = new Vector3(0, -count * fk.GetComponent<UISprite>().height, 0);
-				fk.transform.Find("NameLabel").GetComponent<UILabel>().text = preGameObj.name;
-				fk.transform.Find("DateLabel").GetComponent<UILabel>().text = String.Empty;
+				cell.transform.localPosition = new Vector3(0, -count * cell.GetComponent<UISprite>().height, 0);
+				cell.transform.Find("NameLabel").GetComponent<UILabel>().text = preGameObj.name;
+				cell.transform.Find("DateLabel").GetComponent<UILabel>().text = String.Empty;
 
-				fk.transform.Find("LoadButton").GetComponent<UIButton>().onClick.Clear();
+				cell.transform.Find("LoadButton").GetComponent<UIButton>().onClick.Clear();
 				EventDelegate evd = new EventDelegate(this, "LoadPresetGame");
 				evd.parameters[0].obj = preGameObj;
-				fk.transform.Find("LoadButton").GetComponent<UIButton>().onClick.Add(evd);
+				cell.transform.Find("LoadButton").GetComponent<UIButton>().onClick.Add(evd);
 
-				fk.transform.Find("DeleteButton").gameObject.SetActive(false);
+				cell.transform.Find("DeleteButton").gameObject.SetActive(false);
 
 				count++;
 			}
@@ -896,17 +888,17 @@ namespace Luck
 			{
 				if (game.numSelectedPlayers == this.noofPlayersSelected)
 				{
-					GameObject fk = Instantiate(referenceCell);
-					fk.name = savedIdx.ToString();
-					fk.SetActive(true);
+					GameObject cell = Instantiate(referenceCell);
+					cell.name = savedIdx.ToString();
+					cell.SetActive(true);
 
-					fk.transform.parent = loadGametable.transform;
-					fk.transform.localScale = new Vector3(1f, 1f, 1f);
+					cell.transform.parent = loadGametable.transform;
+					cell.transform.localScale = new Vector3(1f, 1f, 1f);
 
-					fk.transform.localPosition = new Vector3(0, -count * fk.GetComponent<UISprite>().height, 0);
-					fk.transform.Find("NameLabel").GetComponent<UILabel>().text = game.name;
-					fk.transform.Find("DateLabel").GetComponent<UILabel>().text = game.date.ToString(System.Threading.Thread.CurrentThread.CurrentCulture);
-					fk.transform.Find("DeleteButton").gameObject.SetActive(true);
+					cell.transform.localPosition = new Vector3(0, -count * cell.GetComponent<UISprite>().height, 0);
+					cell.transform.Find("NameLabel").GetComponent<UILabel>().text = game.name;
+					cell.transform.Find("DateLabel").GetComponent<UILabel>().text = game.date.ToString(System.Threading.Thread.CurrentThread.CurrentCulture);
+					cell.transform.Find("DeleteButton").gameObject.SetActive(true);
 
 					count++;
 					savedIdx++;

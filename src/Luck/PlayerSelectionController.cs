@@ -44,13 +44,13 @@ namespace Luck
 #region ExternalCallback
 		void OnPlayerSelect(GameObject cell)
 		{
-			string[] playerName = cell.name.Split('_');
+			string[] nameParts = cell.name.Split('_');
 
-			int playerNumber = Convert.ToInt32(playerName[1]);
+			int playerNumber = Convert.ToInt32(nameParts[1]);
 
-			Player convertedPlayer = gamePlayController.PlayersList[playerNumber];
+			Player player = gamePlayController.PlayersList[playerNumber];
 
-			gamePlayController.AssignedPlayersList.Add(convertedPlayer);
+			gamePlayController.AssignedPlayersList.Add(player);
 		}
 			
 		void OnAddPlayer(GameObject add)
@@ -70,7 +70,7 @@ namespace Luck
 			saveGameName.value = null;
 		}
 
-		void OnSelectionHide(GameObject OnSelectionHide)
+		void OnSelectionHide(GameObject clickedObj)
 		{
 			AnimationController animControl = gameObject.GetComponent<AnimationController>();
 			StartCoroutine(animControl.PlayFadeOut (null));
@@ -83,7 +83,7 @@ namespace Luck
 			{
 				filename = inputLabel.value + System.DateTime.Now.ToFileTime() + ".png";
 
-				PhotoAlbum.Instance.Save(filename,imageData,new PhotoAlbum.OnSaveDelegate(FinishSave));
+				PhotoAlbum.Instance.Save(filename,imageData,FinishSave);
 			}
 			else 
 			{
@@ -201,9 +201,9 @@ namespace Luck
 		public void OnInputFieldClick(GameObject clickedGameObj)
 		{
 
-			UILabel inputLabel = clickedGameObj.transform.GetChild(0).GetComponent<UILabel>();
+			UILabel label = clickedGameObj.transform.GetChild(0).GetComponent<UILabel>();
 
-			inputLabel.color = new Color( 0.47058824f ,  0.47058824f  ,  0.47058824f  , 1f);
+			label.color = new Color( 0.47058824f ,  0.47058824f  ,  0.47058824f  , 1f);
 		}
 		
 		public  void OnSearchClicked(GameObject searchButton)
@@ -281,13 +281,13 @@ namespace Luck
 			
 			for(int i= 0 ; i < gamePlayController.PlayersList.Count ; i++)
 			{
-				Player structPlayer = gamePlayController.PlayersList[i];
+				Player player = gamePlayController.PlayersList[i];
 				
 				
 				cell = Instantiate(referenceCell); 
 				
 				
-				cell.name = structPlayer.Id;
+				cell.name = player.Id;
 				
 				cell.SetActive(true);                      
 				
@@ -298,11 +298,11 @@ namespace Luck
 				cell.transform.localPosition = new Vector3 (0f, -i * cell.GetComponent<UISprite>().height, 0);
 				
 				
-				UILabel elementLabel = cell.transform.Find ("Label").GetComponent<UILabel> () as UILabel;
+				UILabel elementLabel = cell.transform.Find ("Label").GetComponent<UILabel> ();
 				
-				elementLabel.text = structPlayer.PlayerName;
+				elementLabel.text = player.PlayerName;
 
-				cell.GetComponentInChildren<ImageClip>().main = structPlayer.Picture;
+				cell.GetComponentInChildren<ImageClip>().main = player.Picture;
 
 			}
 			

@@ -192,9 +192,9 @@ namespace Luck
                             w.Write(ind);
                         }
                         w.Write(game.playerPresets.Length);
-                        foreach (string ind in game.playerPresets)
+                        foreach (string preset in game.playerPresets)
                         {
-                            w.Write(ind);
+                            w.Write(preset);
                         }
                         w.Write((int)game.gameType);
                         w.Write(game.name);

@@ -61,7 +61,7 @@ namespace UnityEngine
 			return name + " (" + GetType().Name + ")";
 		}
 
-		public static void Destroy(Object obj, float t = 0f)
+		public static void Destroy(Object obj)
 		{
 			if (IsNull(obj) || obj.pendingDestroy)
 				return;
@@ -83,7 +83,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Instantiate((Object)original, null);
+			return (T)Instantiate(original, null);
 		}
 
 		public static Object Instantiate(Object original, Transform parent)
@@ -227,9 +227,9 @@ namespace UnityEngine
 			return GetComponentsInChildren<T>().FirstOrDefault();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
-			return transform.Tree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+			return transform.Tree().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
 		}
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -291,9 +291,9 @@ namespace UnityEngine
 			return gameObjectRef.GetComponentInChildren<T>();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
-			return gameObjectRef.GetComponentsInChildren<T>(includeInactive);
+			return gameObjectRef.GetComponentsInChildren<T>();
 		}
 	}
 

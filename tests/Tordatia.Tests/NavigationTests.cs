@@ -41,44 +41,44 @@ namespace Tordatia.Tests
 		}
 
 		[Fact]
-		public void Job06_PanelNavigation_BackLoadsDrawHomeWhereSkipPressesStart_HeaderButtonsSwitchPanels()
+		public void Job6_PanelNavigation_BackLoadsDrawHomeWhereSkipPressesStart_HeaderButtonsSwitchPanels()
 		{
-			Dictionary<string, GameObject> o;
-			BuildHeader(out o, "FreeStyle");
-			Dictionary<string, GameObject> h = null;
-			Host.SceneLoaded += scene => { if (scene == "DrawHome") { BuildHeader(out h, "MainMenu", "ModeMenu", "Setting", "www"); h["panel www"].AddComponent<webview>(); } };
+			Dictionary<string, GameObject> freeStyle;
+			BuildHeader(out freeStyle, "FreeStyle");
+			Dictionary<string, GameObject> drawHome = null;
+			Host.SceneLoaded += scene => { if (scene == "DrawHome") { BuildHeader(out drawHome, "MainMenu", "ModeMenu", "Setting", "www"); drawHome["panel www"].AddComponent<webview>(); } };
 			Texture2D settingTitle = new Texture2D(4, 4);
 			Host.AddResource("TSetting", settingTitle);
 			Host.Frame();
 
 			// Back from a drawing game: DrawHome loads and its HeaderSkip presses "Start" (the mode menu)
-			Click(o["Back"]);
+			Click(freeStyle["Back"]);
 			Host.Frames(30);
 			Assert.Equal("DrawHome", SceneManager.GetActiveScene().name);
-			Assert.True(h["panel ModeMenu"].activeSelf);
-			Assert.False(h["panel MainMenu"].activeSelf);
+			Assert.True(drawHome["panel ModeMenu"].activeSelf);
+			Assert.False(drawHome["panel MainMenu"].activeSelf);
 			Assert.Null(Object.FindObjectOfType<Draw.HeaderSkip>());
 
 			// Setting fades in over the mode menu, with its title; the Setting button hides
-			Click(h["Setting"]);
+			Click(drawHome["Setting"]);
 			Host.Frames(5);
-			float alpha = h["panel Setting"].GetComponent<UIPanel>().alpha;
+			float alpha = drawHome["panel Setting"].GetComponent<UIPanel>().alpha;
 			Assert.True(alpha > 0f && alpha < 1f);
-			Assert.True(h["panel ModeMenu"].activeSelf);
+			Assert.True(drawHome["panel ModeMenu"].activeSelf);
 			Host.Frames(20);
-			Assert.True(h["panel Setting"].activeSelf);
-			Assert.False(h["panel ModeMenu"].activeSelf);
-			Assert.Equal(1f, h["panel Setting"].GetComponent<UIPanel>().alpha);
-			Assert.Same(settingTitle, h["title"].GetComponent<UITexture>().mainTexture);
-			Assert.False(h["Setting"].activeSelf);
+			Assert.True(drawHome["panel Setting"].activeSelf);
+			Assert.False(drawHome["panel ModeMenu"].activeSelf);
+			Assert.Equal(1f, drawHome["panel Setting"].GetComponent<UIPanel>().alpha);
+			Assert.Same(settingTitle, drawHome["title"].GetComponent<UITexture>().mainTexture);
+			Assert.False(drawHome["Setting"].activeSelf);
 
 			// Back: the mode menu again, no title, the Setting button back
-			Click(h["Back"]);
+			Click(drawHome["Back"]);
 			Host.Frames(30);
-			Assert.True(h["panel ModeMenu"].activeSelf);
-			Assert.False(h["panel Setting"].activeSelf);
-			Assert.Null(h["title"].GetComponent<UITexture>().mainTexture);
-			Assert.True(h["Setting"].activeSelf);
+			Assert.True(drawHome["panel ModeMenu"].activeSelf);
+			Assert.False(drawHome["panel Setting"].activeSelf);
+			Assert.Null(drawHome["title"].GetComponent<UITexture>().mainTexture);
+			Assert.True(drawHome["Setting"].activeSelf);
 
 			// the web buttons show the "www" panel and open their page
 			string[,] pages = {
@@ -87,23 +87,23 @@ namespace Tordatia.Tests
 				{ "GetBelrafenGroove", "https://play.google.com/store/apps/details?id=com.example.groove&hl=en" } };
 			for (int i = 0; i < pages.GetLength(0); i++)
 			{
-				Click(h[pages[i, 0]]);
+				Click(drawHome[pages[i, 0]]);
 				Host.Frames(30);
 				Assert.Equal(pages[i, 1], Host.OpenedURL);
-				Assert.True(h["panel www"].activeSelf);
-				Assert.False(h["panel ModeMenu"].activeSelf);
-				Click(h["Back"]);
+				Assert.True(drawHome["panel www"].activeSelf);
+				Assert.False(drawHome["panel ModeMenu"].activeSelf);
+				Click(drawHome["Back"]);
 				Host.Frames(30);
-				Assert.True(h["panel ModeMenu"].activeSelf);
-				Assert.False(h["panel www"].activeSelf);
+				Assert.True(drawHome["panel ModeMenu"].activeSelf);
+				Assert.False(drawHome["panel www"].activeSelf);
 			}
 
 			// Back to the main menu, then Home loads "Home"
-			Click(h["Back"]);
+			Click(drawHome["Back"]);
 			Host.Frames(30);
-			Assert.True(h["panel MainMenu"].activeSelf);
-			Assert.False(h["panel ModeMenu"].activeSelf);
-			Click(h["Home"]);
+			Assert.True(drawHome["panel MainMenu"].activeSelf);
+			Assert.False(drawHome["panel ModeMenu"].activeSelf);
+			Click(drawHome["Home"]);
 			Host.Frame();
 			Assert.Equal("Home", SceneManager.GetActiveScene().name);
 		}

@@ -119,7 +119,7 @@ namespace Tordatia.Tests
 			PlayerPrefs.SetInt("home-choice", 2);
 			MakeSound();
 			MakeSound();
-			GameObject home = Make("HomePanel"), tuneUp = Make("TuneUp"), get = Make("GetTordatia"), about = Make("About"), uiRoot = Make("UIRoot");
+			GameObject home = Make("HomePanel"), tuneUp = Make("TuneUp"), getTordatia = Make("GetTordatia"), about = Make("About"), uiRoot = Make("UIRoot");
 			uiRoot.SetActive(false);
 			GameObject aboutButtons = Make("Buttons", about);
 			aboutButtons.SetActive(false);
@@ -130,7 +130,7 @@ namespace Tordatia.Tests
 			Set(menu.AddComponent<RotateCollider>(), "chosenOptionSettingsKey", "home-choice");
 			typeof(HomeController).GetField("firstTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 
-			HomeController ctrl = Build<HomeController>("Home", "HomePanel", home, "TuneUpPanel", tuneUp, "GetTordatiaPanel", get,
+			HomeController ctrl = Build<HomeController>("Home", "HomePanel", home, "TuneUpPanel", tuneUp, "GetTordatiaPanel", getTordatia,
 				"AboutPanel", about, "UIRoot", uiRoot, "homeRotateMenu", menu);
 			Host.Frame();
 
@@ -139,7 +139,7 @@ namespace Tordatia.Tests
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundSettingsController>());
 			Assert.False(PlayerPrefs.HasKey("home-choice"));
 
-			GameObject[] panels = { about, get, tuneUp };
+			GameObject[] panels = { about, getTordatia, tuneUp };
 			string[] buttons = { "AboutTordatia", "GetTordatia", "TordatiaTuneup" };
 			for (int i = 0; i < buttons.Length; i++)
 			{
